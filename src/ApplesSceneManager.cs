@@ -118,7 +118,7 @@ public class ApplesSceneManager : BaseSceneManager
                     ProgressBar.Hide();
 
                     SunRays.gameObject.SetActive(true);
-                    GameManager.Instance.PlayFarmSound("MainMagic", volume: 3f);
+                    GameManager.Instance.PlayFarmSound("MainMagic", 3);
 
                     foreach (var apple in Apples)
                         apple.Grow();
@@ -138,14 +138,14 @@ public class ApplesSceneManager : BaseSceneManager
             case StageType.Stage1:
                 Hand.SetSkin(HandSkin);
                 Hand.SetItem(HandItem, new Vector3(0f, -0.3f), true);
-                GameManager.Instance.PlayFarmSound("HandWithTree", volume: 2f);
+                GameManager.Instance.PlayFarmSound("HandWithTree", 2);
                 Hand.gameObject.SetActive(true);
 
                 break;
             case StageType.Stage2:
                 Hand.SetItem(HandItem2, new Vector3(0f, -0.1f), true);
                 Hand.Show();
-                GameManager.Instance.PlayFarmSound("HandWithTree", volume: 2f);
+                GameManager.Instance.PlayFarmSound("HandWithTree", 2);
 
                 break;
             case StageType.Stage3:
@@ -153,12 +153,12 @@ public class ApplesSceneManager : BaseSceneManager
                 // follow the stage order.
                 Hand.SetItem(HandItem4, new Vector3(0f, -0.1f), true);
                 Hand.Show();
-                GameManager.Instance.PlayFarmSound("HandWithTree", volume: 2f);
+                GameManager.Instance.PlayFarmSound("HandWithTree", 2);
                 break;
             case StageType.Stage4:
                 Hand.SetItem(HandItem3, new Vector3(0.1f, -0.4f, 0f), true);
                 Hand.Show();
-                GameManager.Instance.PlayFarmSound("HandWithTree", volume: 2f);
+                GameManager.Instance.PlayFarmSound("HandWithTree", 2);
 
                 StartCoroutine(ActivateHose());
 

@@ -128,13 +128,13 @@ public class CarrotsSceneManager : BaseSceneManager
                 Hand.SetSkin(HandSkin);
                 Hand.SetItem(HandItem, Vector3.zero, true);
                 Hand.gameObject.SetActive(true);
-                GameManager.Instance.PlayFarmSound("HandWithSeeds", volume: 2f);
+                GameManager.Instance.PlayFarmSound("HandWithSeeds", 2);
 
                 break;
             case StageType.Stage3:
                 Hand.SetItem(HandItem2, new Vector3(0.1f, -0.4f, 0f), true);
                 Hand.Show();
-                GameManager.Instance.PlayFarmSound("HandWithSeeds", volume: 2f);
+                GameManager.Instance.PlayFarmSound("HandWithSeeds", 2);
 
                 StartCoroutine(ActivateHose());
 

@@ -1,8 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Purchasing;
-using UnityEngine.Purchasing.Extension;
 
 /// <summary>
 /// Holds input blocking and forwards every sound call to SoundManager, which receives a sound type,
@@ -140,7 +138,7 @@ public class GameManager : Singleton<GameManager>
         SoundManager.Play(type, soundName, 1);
 
     }
-    public void PlaySound(SoundType type, string soundName, int sourceIndex = 0)
+    public void PlaySound(SoundType type, string soundName = null, int sourceIndex = 0)
     {
         SoundManager.Play(type, soundName, sourceIndex);
     }

@@ -90,7 +90,7 @@ public class Hole : Reset
 
     IEnumerator _OnMoleClick()
     {
-        GameManager.Instance.PlayFarmSound("MagicShort", volume: 1f);
+        GameManager.Instance.PlayFarmSound("MagicShort", 1);
         GameManager.Instance.PlaySoundWithDelay(SoundType.Farm, "KillMole", 1, 0.3f);
 
         MoleAnimator.SetTrigger("IsHide");

@@ -23,7 +23,8 @@ public class Enums
 {
 
     /// <summary>
-    /// Coin pack identifiers; the number is the pack size in each name.
+    /// Coin pack identifiers; the number is the pack size in each name. The rewarded ad is the
+    /// 5-coin pack.
     /// </summary>
     public enum BuyMoney
     {
@@ -32,6 +33,7 @@ public class Enums
         buymoney_25,
         buymoney_50,
         buymoney_100,
+        buymoney_Rewarded = buymoney_5,
     }
 
 }

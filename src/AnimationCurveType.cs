@@ -1,0 +1,6 @@
+public enum AnimationCurveType
+{
+    Position,
+    Rotation,
+    Scale
+}

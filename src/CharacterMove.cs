@@ -1,0 +1,7 @@
+public enum CharacterMove
+{
+    Start,
+    NextLevel,
+    StartLevel,
+    End
+}

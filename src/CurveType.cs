@@ -1,0 +1,6 @@
+public enum CurveType
+{
+    Move,
+    Rotation,
+    FishRod
+}

@@ -1,0 +1,5 @@
+public enum DropzoneType
+{
+    Ignore,
+    Hole
+}

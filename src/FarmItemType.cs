@@ -1,0 +1,8 @@
+public enum FarmItemType
+{
+    Fence,
+    Hay,
+    House,
+    Road,
+    Background
+}

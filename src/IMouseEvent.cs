@@ -1,0 +1,10 @@
+using System.Collections;
+
+public interface IMouseEvent
+{
+    bool IsWait { get; }
+
+    IEnumerator WaitInvoke();
+
+    void Invoke();
+}

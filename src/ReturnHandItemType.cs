@@ -1,0 +1,6 @@
+public enum ReturnHandItemType
+{
+    Destroy,
+    Disable,
+    Ignore
+}

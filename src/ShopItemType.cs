@@ -1,0 +1,19 @@
+public enum ShopItemType
+{
+    Coin,
+    Carrot,
+    Apple,
+    Hay,
+    Fish,
+    Honey,
+    Sunflower,
+    Tomatoes,
+    Milk,
+    Eggs,
+    Wool,
+    Fence,
+    FarmHay,
+    House,
+    Road,
+    Background
+}

@@ -1,0 +1,7 @@
+public enum SoundType
+{
+    UI,
+    Farm,
+    Background,
+    Random
+}

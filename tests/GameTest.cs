@@ -1,0 +1,41 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Each test starts a new world over its own PlayerPrefs file, records the game's log, and fails
+// when the game threw.
+public abstract class GameTest : IDisposable
+{
+    protected readonly List<string> Log = new List<string>();
+    readonly List<string> _exceptions = new List<string>();
+    readonly string _prefs = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".txt");
+
+    protected GameTest()
+    {
+        PlayerPrefs.FilePath = _prefs;
+        Application.logToConsole = false;
+        Application.logMessageReceived = (message, stack, type) =>
+        {
+            Log.Add(message);
+            if (type == LogType.Exception) _exceptions.Add(message);
+        };
+        SceneKit.NewWorld();
+    }
+
+    // A second start of the game over the same saved values.
+    protected MainScene Restart(Action<MainScene> addScenes = null)
+    {
+        SceneKit.NewWorld();
+        return MainScene.Build(addScenes);
+    }
+
+    public void Dispose()
+    {
+        File.Delete(_prefs);
+        Assert.Empty(_exceptions);
+    }
+}
