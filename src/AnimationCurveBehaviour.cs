@@ -97,7 +97,8 @@ public class AnimationCurveBehaviour : MonoBehaviour
             yield return null;
         }
 
-        GameManager.UnblockInput();
+        if (IsBlockInput)
+            GameManager.UnblockInput();
     }
 
     float GetCurvePercent(float journey, float duration, AnimationCurve curve)

@@ -123,6 +123,7 @@ public class FarmManager : MonoBehaviour
 
     public void HideStoreMode()
     {
+        _isOpen = false;
         var fade = SceneHolder.Fade;
         StartCoroutine(fade.BeginFade(() =>
         {

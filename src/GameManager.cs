@@ -67,9 +67,6 @@ public class GameManager : Singleton<GameManager>
         YManager.AppTryExit();
     }
 
-    /// <summary>
-    /// sourceIndex is accepted but not passed on; the delayed sound plays on source 0.
-    /// </summary>
     public void PlaySoundWithDelay(SoundType type, string soundName, int sourceIndex, float delay )
     {
         StartCoroutine(_PlaySoundWithDelay(type, soundName, sourceIndex, delay));
@@ -77,7 +74,7 @@ public class GameManager : Singleton<GameManager>
     IEnumerator _PlaySoundWithDelay(SoundType type, string soundName, int sourceIndex, float delay)
     {
         yield return new WaitForSeconds(delay);
-        PlaySound(type, soundName);
+        PlaySound(type, soundName, sourceIndex);
     }
     public void PlayAndRepeatSound(SoundType type, string soundName, int sourceIndex, float delay, int repeat)
     {
@@ -90,7 +87,7 @@ public class GameManager : Singleton<GameManager>
     /// </summary>
     IEnumerator _PlayAndRepeatSound(SoundType type, string soundName, int sourceIndex, float delay, int repeat)
     {
-        PlaySound(type, soundName);
+        PlaySound(type, soundName, sourceIndex);
         if (repeat > 0)
         {
             repeat--;

@@ -39,6 +39,7 @@ public class GardenGenerator : MonoBehaviour
             Vector3 SpawnPosition = Grids[RandomIndex];
             // Removing the picked cell keeps any spot from being chosen twice.
             Grids.Remove(SpawnPosition);
+            Instantiate(Prefab, SpawnPosition, Quaternion.identity, transform);
         }
     }
 

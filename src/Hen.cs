@@ -61,8 +61,8 @@ public class Hen : Reset
     {
         GameManager.Instance.PlayFarmSound("HenCackle", 1);
         var position = EggPosition.position;
-        var egg = Instantiate(EggPrefab, position, Quaternion.identity, Transform);
         position.z = -1;
+        var egg = Instantiate(EggPrefab, position, Quaternion.identity, Transform);
 
         var script = egg.GetComponent<Egg>();
         script.Speed = speed;

@@ -103,7 +103,7 @@ public class SceneHolder : MonoBehaviour
 
     public void SetRandomScene()
     {
-        int newIndex = Random.Range(0, Scenes.Count - 1);
+        int newIndex = Random.Range(0, Scenes.Count);
         _currentIndex = newIndex;
         CurrentScene = Scenes[_currentIndex];
     }
@@ -325,7 +325,9 @@ public class SceneHolder : MonoBehaviour
 
     public void OnShopButtonClick()
     {
-        
+        CurrentScene.Character.gameObject.SetActive(false);
+        Basket.transform.parent.gameObject.SetActive(false);
+        StartSceneButton.SetActive(false);
     }
 
     public void OnCloseShop()

@@ -252,7 +252,11 @@ public class ShopManager : MonoBehaviour
 	
 	public void Open()
 	{
-		
+		gameObject.SetActive(true);
+		Parent.gameObject.SetActive(true);
+		_isOpening = true;
+		CheckPosition();
+		StartCoroutine(_Open());
 	}
 
 	private IEnumerator _Open()

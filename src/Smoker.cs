@@ -70,8 +70,8 @@ public class Smoker : Reset
             Reset bee = _beeList.First();
             _beeList.Remove(bee);
 
-            Smoke.StartDisolve();
             Smoke.Invert = true;
+            Smoke.StartDisolve();
 
             SmokerSpriteRenderer.sprite = SmokerActiveSprite;
 
