@@ -144,6 +144,7 @@ public sealed class MainScene
         Holder.CoinsMovePosition = Obj("CoinsMovePosition", Menu, MenuX + 1.4f, 0.85f, -6).transform;
 
         var coin = Obj("Coin", Root, active: false);
+        coin.tag = "Coin";
         Renderer(coin);
         Holder.Coin = Curve(coin, Vector3.zero, Vector3.zero, 1);
         Holder.Coin.IsBlockInput = false;
@@ -231,6 +232,7 @@ public sealed class MainScene
     {
         Farm = Add<FarmManager>(Menu, "Farm", MenuX, 0, -0.5f);
         Farm.SceneHolder = Holder;
+        Holder.FarmManager = Farm;
         Farm.ShopManager = Shop;
         Shop.FarmManager = Farm;
         Farm.ShopButtonSpriteRenderer = Renderer(Holder.ShopButton.gameObject);

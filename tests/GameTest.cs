@@ -36,6 +36,6 @@ public abstract class GameTest : IDisposable
     public void Dispose()
     {
         File.Delete(_prefs);
-        Assert.Empty(_exceptions);
+        Assert.True(_exceptions.Count == 0, string.Join("\n", _exceptions));
     }
 }

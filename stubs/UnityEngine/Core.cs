@@ -140,6 +140,11 @@ namespace UnityEngine
 
         public bool CompareTag(string value) { return tag == value; }
 
+        public static GameObject[] FindGameObjectsWithTag(string tag)
+        {
+            return Engine.Objects.Where(go => go.activeInHierarchy && go.tag == tag).ToArray();
+        }
+
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
         public Component AddComponent(Type type)
