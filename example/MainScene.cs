@@ -23,7 +23,8 @@ public sealed class MainScene
         "SheepTableMove", "SoundTopBottleOnTableMetal", "TreeGrowing", "WaterSplashes", "WormMove", "3CansApper",
         "CharacterWalk", "CharacterStop" };
 
-    public GameObject Root, Menu, ReturnButton;
+    // Assets holds prefabs as Unity keeps them: active objects that only their copies wake.
+    public GameObject Root, Assets, Menu, ReturnButton;
     public GameManager GameManager;
     public SoundManager Sound;
     public SceneHolder Holder;
@@ -60,6 +61,7 @@ public sealed class MainScene
     void Create()
     {
         Root = Obj("Main", null, active: false);
+        Assets = Obj("Assets", Root, active: false);
         // SceneHolder wakes first: it reads the saved coins before the shop writes any.
         Holder = Add<SceneHolder>(Root, "SceneHolder");
         CreateManagers();
@@ -205,7 +207,7 @@ public sealed class MainScene
         for (int i = 0; i < 3; i++) shop.Contents.Add(Obj("Page" + i, shop.ShopScroll.gameObject, 2.5f * i).transform);
         AddShopItem(0, ShopItemType.Coin, 5, Enums.BuyMoney.buymoney_Rewarded, -0.5f);
         AddShopItem(0, ShopItemType.Coin, 10, Enums.BuyMoney.buymoney_10, 0.5f);
-        AddShopItem(1, ShopItemType.Fence, 20, Enums.BuyMoney.buymoney_5, 0).IsPermanent = true;
+        AddShopItem(1, ShopItemType.Fence, 20, Enums.BuyMoney.buymoney_10, 0).IsPermanent = true;
         AddShopItem(2, ShopItemType.Carrot, 10, Enums.BuyMoney.buymoney_5, 0);
 
         var buyCoins = Obj("BuyCoins", shop.gameObject, MenuX, -2.5f, -6.5f);
@@ -239,7 +241,8 @@ public sealed class MainScene
         Farm.ShopSprite = Farm.ShopButtonSpriteRenderer.sprite;
         Farm.BearSprite = Sprite("Bear");
         ShopButton = Button(Holder.ShopButton.gameObject, Farm.OnShopClick);
-        var sparkle = Obj("Sparkle", Root, active: false);
+        var sparkle = Obj("Sparkle", Assets);
+        sparkle.tag = "Sparkle";
         sparkle.AddComponent<ParticleSystem>();
         Farm.ParticlePrefab = sparkle.transform;
 

@@ -134,6 +134,8 @@ public class SceneHolder : MonoBehaviour
     public void OpenScene(ShopItemType type)
     {
         ShopManager.Close();
+        // Close blocks input for its animation, which would make OpenScene(index) refuse the scene.
+        GameManager.UnblockInput();
 
         SceneHolderItem newScene = Scenes.FirstOrDefault(x => x.Type == type);
         int index = Scenes.IndexOf(newScene);

@@ -119,6 +119,7 @@ namespace UnityEngine
             transform.gameObject = this;
             components.Add(transform);
             Engine.Objects.Add(this);
+            Engine.Changed();
         }
 
         public bool activeSelf { get { return _activeSelf; } }
@@ -251,7 +252,7 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(string methodName)
         {
-            var method = Engine.FindMethod(GetType(), methodName, Type.EmptyTypes);
+            var method = Engine.FindMethod(GetType(), methodName, null);
             return StartCoroutine((IEnumerator)method.Invoke(this, null));
         }
 
@@ -317,7 +318,10 @@ namespace UnityEngine
         internal static readonly List<GameObject> Objects = new List<GameObject>();
         internal static readonly List<Coroutine> Coroutines = new List<Coroutine>();
         static readonly List<KeyValuePair<Object, double>> _destroyQueue = new List<KeyValuePair<Object, double>>();
-        static readonly Dictionary<string, MethodInfo> _methods = new Dictionary<string, MethodInfo>();
+        static readonly Dictionary<(Type, string, Type), MethodInfo> _methods = new Dictionary<(Type, string, Type), MethodInfo>();
+        static int _version, _cachedVersion = -1;
+        static List<MonoBehaviour> _behaviours;
+        static List<Collider2D> _colliders;
 
         public static float DeltaTime = 0.02f;
         public static int FrameCount { get; private set; }
@@ -377,21 +381,16 @@ namespace UnityEngine
             FrameCount++;
             Now += DeltaTime;
             Time.deltaTime = DeltaTime;
-            foreach (var mb in Behaviours())
-                if (!mb.started && mb.isActiveAndEnabled)
-                {
-                    mb.started = true;
-                    Send(mb, "Start", null);
-                }
+            RunStarts();
             Physics2D.Simulate();
             foreach (var mb in Behaviours())
-                if (mb.started && mb.isActiveAndEnabled) Send(mb, "Update", null);
+                if (mb.started && FindMethod(mb.GetType(), "Update", null) != null && mb.isActiveAndEnabled) Send(mb, "Update", null);
             foreach (var co in Coroutines.ToList())
                 if (!co.done && co.IsReady) co.Advance();
             Coroutines.RemoveAll(co => co.done);
             GUI.drawn.Clear();
             foreach (var mb in Behaviours())
-                if (mb.isActiveAndEnabled) Send(mb, "OnGUI", null);
+                if (FindMethod(mb.GetType(), "OnGUI", null) != null && mb.isActiveAndEnabled) Send(mb, "OnGUI", null);
             foreach (var item in _destroyQueue.Where(x => x.Value <= Now + 1e-6).ToList())
             {
                 _destroyQueue.Remove(item);
@@ -399,9 +398,39 @@ namespace UnityEngine
             }
         }
 
+        // Start runs once before a behaviour's first Update, or before input reaches it.
+        internal static void RunStarts()
+        {
+            foreach (var mb in Behaviours())
+                if (!mb.started && mb.isActiveAndEnabled)
+                {
+                    mb.started = true;
+                    Send(mb, "Start", null);
+                }
+        }
+
+        // Objects or components came or went: the cached lists are made again when next asked for.
+        internal static void Changed() { _version++; }
+
+        static void Cache()
+        {
+            if (_cachedVersion == _version) return;
+            var all = Objects.SelectMany(go => go.components).ToList();
+            _behaviours = all.OfType<MonoBehaviour>().ToList();
+            _colliders = all.OfType<Collider2D>().ToList();
+            _cachedVersion = _version;
+        }
+
         static List<MonoBehaviour> Behaviours()
         {
-            return Objects.SelectMany(go => go.components).OfType<MonoBehaviour>().ToList();
+            Cache();
+            return _behaviours;
+        }
+
+        internal static List<Collider2D> Colliders()
+        {
+            Cache();
+            return _colliders;
         }
 
         internal static void ScheduleDestroy(Object obj, float t)
@@ -420,12 +449,14 @@ namespace UnityEngine
                 foreach (var c in go.components) Kill(c);
                 go.destroyed = true;
                 Objects.Remove(go);
+                Changed();
             }
             else if (obj is Component c)
             {
                 if (c is MonoBehaviour mb && mb.onEnableCalled) Disable(mb);
                 c.gameObject.components.Remove(c);
                 Kill(c);
+                Changed();
             }
             else obj.destroyed = true;
         }
@@ -483,16 +514,15 @@ namespace UnityEngine
             Send(mb, "OnDisable", null);
         }
 
-        internal static MethodInfo FindMethod(Type type, string name, Type[] parameters)
+        // The instance method of that name taking no argument, or one that accepts argType.
+        internal static MethodInfo FindMethod(Type type, string name, Type argType)
         {
-            string key = type.FullName + ":" + name + ":" + parameters.Length;
+            var key = (type, name, argType);
             if (_methods.TryGetValue(key, out var found)) return found;
-            for (var t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-            {
-                found = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly,
-                    null, parameters, null);
-                if (found != null) break;
-            }
+            for (var t = type; t != null && t != typeof(MonoBehaviour) && found == null; t = t.BaseType)
+                found = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                    .FirstOrDefault(m => m.Name == name && (argType == null ? m.GetParameters().Length == 0
+                        : m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType.IsAssignableFrom(argType)));
             _methods[key] = found;
             return found;
         }
@@ -500,8 +530,7 @@ namespace UnityEngine
         // Calls a message method by name, as Unity does; an exception is logged, not thrown.
         internal static void Send(MonoBehaviour mb, string name, object arg)
         {
-            var method = FindMethod(mb.GetType(), name, arg == null ? Type.EmptyTypes : new[] { arg.GetType() });
-            if (method == null && arg != null) method = FindMethodAssignable(mb.GetType(), name, arg.GetType());
+            var method = FindMethod(mb.GetType(), name, arg?.GetType());
             if (method == null || mb.destroyed) return;
             try
             {
@@ -512,17 +541,6 @@ namespace UnityEngine
             {
                 Debug.LogException(e.InnerException);
             }
-        }
-
-        static MethodInfo FindMethodAssignable(Type type, string name, Type argType)
-        {
-            for (var t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-            {
-                var method = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                    .FirstOrDefault(m => m.Name == name && m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType.IsAssignableFrom(argType));
-                if (method != null) return method;
-            }
-            return null;
         }
 
         internal static void Rethrow(TargetInvocationException e)

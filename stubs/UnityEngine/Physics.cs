@@ -34,7 +34,7 @@ namespace UnityEngine
 
     internal static class Physics2D
     {
-        internal static readonly List<KeyValuePair<Collider2D, Collider2D>> pairs = new List<KeyValuePair<Collider2D, Collider2D>>();
+        internal static readonly List<(Collider2D, Collider2D)> pairs = new List<(Collider2D, Collider2D)>();
 
         static bool Overlap(Bounds p, Bounds q)
         {
@@ -43,35 +43,37 @@ namespace UnityEngine
 
         internal static IEnumerable<Collider2D> Live()
         {
-            return Engine.Objects.SelectMany(go => go.components).OfType<Collider2D>().Where(c => c.IsLive).ToList();
+            return Engine.Colliders().Where(c => c.IsLive).ToList();
         }
 
         internal static void Simulate()
         {
             var live = Live().ToList();
             var bounds = live.Select(c => c.WorldBounds).ToList();
-            var now = new List<KeyValuePair<Collider2D, Collider2D>>();
+            var now = new List<(Collider2D, Collider2D)>();
             for (int i = 0; i < live.Count; i++)
                 for (int j = i + 1; j < live.Count; j++)
                 {
                     var a = live[i];
                     var b = live[j];
                     if ((a.isTrigger || b.isTrigger) && a.gameObject != b.gameObject && Overlap(bounds[i], bounds[j]))
-                        now.Add(new KeyValuePair<Collider2D, Collider2D>(a, b));
+                        now.Add((a, b));
                 }
-            foreach (var pair in pairs.Where(p => !now.Contains(p)).ToList())
+            var before = new HashSet<(Collider2D, Collider2D)>(pairs);
+            var after = new HashSet<(Collider2D, Collider2D)>(now);
+            foreach (var pair in pairs.Where(p => !after.Contains(p)).ToList())
                 Tell(pair, "OnTriggerExit2D");
             foreach (var pair in now)
-                Tell(pair, pairs.Contains(pair) ? "OnTriggerStay2D" : "OnTriggerEnter2D");
+                Tell(pair, before.Contains(pair) ? "OnTriggerStay2D" : "OnTriggerEnter2D");
             pairs.Clear();
             pairs.AddRange(now);
         }
 
         // Trigger messages reach every behaviour of both objects, disabled ones too, as in Unity.
-        static void Tell(KeyValuePair<Collider2D, Collider2D> pair, string message)
+        static void Tell((Collider2D, Collider2D) pair, string message)
         {
-            Send(pair.Key, pair.Value, message);
-            Send(pair.Value, pair.Key, message);
+            Send(pair.Item1, pair.Item2, message);
+            Send(pair.Item2, pair.Item1, message);
         }
 
         static void Send(Collider2D self, Collider2D other, string message)
@@ -154,6 +156,7 @@ namespace UnityEngine.EventSystems
 
         public static void PointerDown(Vector2 screen)
         {
+            Engine.RunStarts();
             var hit = Raycast(screen);
             _pointer = new PointerEventData
             {
@@ -166,6 +169,7 @@ namespace UnityEngine.EventSystems
 
         public static void PointerMove(Vector2 screen)
         {
+            Engine.RunStarts();
             if (_pointer == null) return;
             _pointer.position = screen;
             if (_pointer.pointerDrag == null) return;
@@ -179,6 +183,7 @@ namespace UnityEngine.EventSystems
 
         public static void PointerUp(Vector2 screen)
         {
+            Engine.RunStarts();
             if (_pointer == null) return;
             var data = _pointer;
             data.position = screen;

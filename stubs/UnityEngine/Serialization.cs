@@ -19,6 +19,7 @@ namespace UnityEngine
             var c = (Component)Activator.CreateInstance(type, true);
             c.gameObject = owner;
             owner.components.Add(c);
+            Engine.Changed();
             foreach (var field in SerializedFields(type))
                 if (field.GetValue(c) == null) field.SetValue(c, NewValue(field.FieldType));
             return c;
@@ -52,6 +53,7 @@ namespace UnityEngine
                 var cc = (Component)Activator.CreateInstance(c.GetType(), true);
                 cc.gameObject = copy;
                 copy.components.Add(cc);
+                Engine.Changed();
                 map[c] = cc;
                 pairs.Add(new KeyValuePair<Component, Component>(c, cc));
             }
