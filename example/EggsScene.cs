@@ -36,7 +36,7 @@ public sealed class EggsScene
 
         for (int i = 0; i < 2; i++)
         {
-            var hen = Add<Hen>(root, "Hen" + i, -0.8f + 1.6f * i, 0.3f, -1);
+            var hen = Add<Hen>(root, "Hen" + i, -0.8f + 1.6f * i, 0.3f, -0.5f);
             hen.SceneManager = manager;
             hen.EggPrefab = egg;
             hen.Animator = hen.gameObject.AddComponent<Animator>();

@@ -28,6 +28,7 @@ public class EggsTests : GameTest
         {
             Assert.True(Engine.RunUntil(() => main.IsIdle && LaidEggs(eggs).Any(), 10));
             var egg = LaidEggs(eggs).First();
+            Assert.Equal(-1f, egg.transform.position.z, 3);
             float speed = egg.GetComponent<Egg>().Speed;
             Assert.Equal(0.5f + i / 2f * 0.1f, speed, 3);
             var before = egg.transform.position;
