@@ -7,10 +7,14 @@ using UnityEngine.EventSystems;
 // dragged and released at world points through the engine stand-in's input.
 public static class SceneKit
 {
+    // A new start of the game: an empty world, the game's statics as at launch.
     public static void NewWorld()
     {
         Engine.Reset();
+        UnityEngine.Random.InitState(1);
         GeneralSettings.IsBlockInput = false;
+        BorderFit.PositionX = 0;
+        GeneralSettings.ScreenDifference = 0;
         Screen.width = 1920;
         Screen.height = 1080;
     }
