@@ -154,11 +154,11 @@ public class Shovel : MonoBehaviour
 
     IEnumerator Dig(Collider2D other)
     {
-        _isDig = true;
         DragBehaviour.IsReturnOnFail = false;
         // A short delay lets an immediate exit cancel the dig before drag is blocked and the
         // animation starts.
         yield return new WaitForSeconds(0.05f);
+        _isDig = true;
         DragBehaviour.BlockDrag = true;
         GameManager.Instance.PlayFarmSound("GetGroundByShovel1");
         Animator.SetBool("IsDig", true);

@@ -372,12 +372,7 @@ namespace UnityEngine
             FrameCount++;
             Now += DeltaTime;
             Time.deltaTime = DeltaTime;
-            foreach (var mb in Behaviours())
-                if (!mb.started && mb.isActiveAndEnabled)
-                {
-                    mb.started = true;
-                    Send(mb, "Start", null);
-                }
+            StartPending();
             Physics2D.Simulate();
             foreach (var mb in Behaviours())
                 if (mb.started && mb.isActiveAndEnabled) Send(mb, "Update", null);
@@ -392,6 +387,18 @@ namespace UnityEngine
                 _destroyQueue.Remove(item);
                 DestroyNow(item.Key);
             }
+        }
+
+        // Start runs before the first Update, and so before the pointer input the next frame
+        // handles (Unity's EventSystem works in Update).
+        internal static void StartPending()
+        {
+            foreach (var mb in Behaviours())
+                if (!mb.started && mb.isActiveAndEnabled)
+                {
+                    mb.started = true;
+                    Send(mb, "Start", null);
+                }
         }
 
         static List<MonoBehaviour> Behaviours()

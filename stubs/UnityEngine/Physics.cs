@@ -154,6 +154,7 @@ namespace UnityEngine.EventSystems
 
         public static void PointerDown(Vector2 screen)
         {
+            Engine.StartPending();
             var hit = Raycast(screen);
             _pointer = new PointerEventData
             {
