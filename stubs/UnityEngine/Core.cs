@@ -334,8 +334,14 @@ namespace UnityEngine
         // Destroys every object and starts time again: a new, empty world.
         public static void Reset()
         {
-            foreach (var go in Objects.ToList()) DestroyNow(go);
+            // As when the player quits: everything goes, and no script hears of it.
+            foreach (var go in Objects)
+            {
+                foreach (var c in go.components) c.destroyed = true;
+                go.destroyed = true;
+            }
             Objects.Clear();
+            Changed();
             Coroutines.Clear();
             _destroyQueue.Clear();
             Physics2D.pairs.Clear();
