@@ -117,9 +117,9 @@ public class Boat : Reset
             IsFishCatch = false;
             yield break;
         }
-        StartCoroutine(AnimateMoveAndRotation(fish.Transform, fish.IsFlip ? FishBoard.FishFlipPoint : FishBoard.FishPoint, 1));
+        Coroutine move = StartCoroutine(AnimateMoveAndRotation(fish.Transform, fish.IsFlip ? FishBoard.FishFlipPoint : FishBoard.FishPoint, 1));
         FishBoard.MoveDown();
-        yield return new WaitForSeconds(1);
+        yield return move;
         FishBoard.Add(fish.Type);
         fish.ResetToDefault();
         SceneManager.UpdateProgress();
