@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -28,14 +27,7 @@ public class ApplesTests : GameTest
         m.Basket = AddBasket(root, m, new Vector3(0, -2, -5), new Vector3(3, -0.58f, -5)).Reset;
         m.ShovelHolder = Obj("ShovelHolder", root).transform;
 
-        var hand = Obj("Hand", root, -1.2f, -0.6f, -4, false);
-        var clips = Animated(hand, "Show", "Hide").clips;
-        var shows = hand.AddComponent<AnimationBehaviour>();
-        shows.Animations = clips.ToArray();
-        var h = m.Hand = hand.AddComponent<HandController>();
-        h.ItemPosition = Obj("ItemPosition", hand).transform;
-        foreach (var (field, value) in new (string, object)[] { ("_transform", hand.transform), ("_animationBehaviour", shows), ("_spriteRenderer", Renderer(hand)) })
-            h.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(h, value);
+        m.Hand = SceneParts.AddHand(root, -1.2f, -0.6f, -4);
 
         var t = m.Tree = Add<Tree>(root, "Tree", 0.3f, 0.1f, -1);
         t.tag = "Fertilizer";

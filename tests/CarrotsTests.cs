@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
@@ -54,16 +53,7 @@ public sealed class CarrotsScene
             scene.Holes.Add(hole);
         }
 
-        // The hand's AnimationBehaviour comes before its HandController, which plays it on enable.
-        var handObj = Obj("Hand", root, 1.3f, -0.7f, -5, false);
-        var clips = Animated(handObj, "Show", "Hide").clips.ToArray();
-        var animation = handObj.AddComponent<AnimationBehaviour>();
-        animation.Animations = clips;
-        var hand = manager.Hand = handObj.AddComponent<HandController>();
-        hand.ItemPosition = Obj("ItemPosition", handObj, 0, 0.1f).transform;
-        var fields = new object[] { hand.transform, animation, Renderer(handObj) };
-        foreach (var (name, value) in new[] { "_transform", "_animationBehaviour", "_spriteRenderer" }.Zip(fields))
-            typeof(HandController).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(hand, value);
+        manager.Hand = SceneParts.AddHand(root, 1.3f, -0.7f, -5, 0.1f);
         manager.HandSkin = Sprite("SeedsHand");
 
         var seeds = manager.HandItem = Obj("Seeds", root, active: false);

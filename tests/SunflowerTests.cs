@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 using static SceneKit;
@@ -131,14 +130,7 @@ public sealed class SunflowerScene
             manager.Holes.Add(hole);
         }
 
-        var handObj = Obj("Hand", root, 0, -0.6f, -4, false);
-        var clips = Animated(handObj, "Show", "Hide").clips.ToArray();
-        handObj.AddComponent<AnimationBehaviour>().Animations = clips;
-        var hand = manager.Hand = handObj.AddComponent<HandController>();
-        hand.ItemPosition = Obj("ItemPosition", hand.gameObject).transform;
-        foreach (var (name, value) in new (string, object)[] { ("_transform", hand.transform),
-            ("_animationBehaviour", hand.GetComponent<AnimationBehaviour>()), ("_spriteRenderer", Renderer(handObj)) })
-            typeof(HandController).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(hand, value);
+        manager.Hand = SceneParts.AddHand(root, 0, -0.6f, -4);
         manager.HandItem = Obj("HandSeeds", root, active: false);
         Renderer(manager.HandItem);
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
@@ -27,14 +26,7 @@ public class TomatoesTests : GameTest
         m.Basket = AddBasket(root, m, new Vector3(2.5f, -0.58f, -2.47f), new Vector3(3, -0.58f, -2.47f)).Reset;
         var particles = Obj("Particles", root, active: false).transform;
 
-        var handGo = Obj("Hand", root, Rest.x, Rest.y, Rest.z, false);
-        var clips = Animated(handGo, "Show", "Hide").clips;
-        var anim = handGo.AddComponent<AnimationBehaviour>();
-        anim.Animations = clips.ToArray();
-        var hand = m.Hand = handGo.AddComponent<HandController>();
-        hand.ItemPosition = Obj("ItemPosition", handGo).transform;
-        foreach (var (f, v) in new (string, object)[] { ("_transform", hand.transform), ("_animationBehaviour", anim), ("_spriteRenderer", Renderer(handGo)) })
-            typeof(HandController).GetField(f, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(hand, v);
+        var hand = m.Hand = SceneParts.AddHand(root, Rest.x, Rest.y, Rest.z);
 
         var drag = Item(root, "Shovel", 0.4f, trash);
         var shovel = drag.gameObject.AddComponent<Shovel>();
