@@ -34,7 +34,7 @@ public class Fly : MonoBehaviour
         var position = new Vector3(Random.Range(_centerPosition.x - Radius, _centerPosition.x + Radius),
             Random.Range(_centerPosition.y - Radius, _centerPosition.y + Radius), _centerPosition.z);
         
-        yield return _moveUtils.MoveToPosition(_transform, position, 100f, Speed);
+        yield return _moveUtils.MoveToPosition(_transform, position, 100f, Speed, null, false);
         
         yield return new WaitForSeconds(Delay);
         
