@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 using static SceneKit;
@@ -124,14 +123,7 @@ public sealed class HoneyScene
             m.Bees.Add(bee);
         }
 
-        var hand = Obj("Hand", root, 0, -0.8f, -6, false);
-        var show = hand.AddComponent<AnimationBehaviour>();
-        show.Animations = Animated(hand, "Show", "Hide").clips.ToArray();
-        m.Hand = hand.AddComponent<HandController>();
-        m.Hand.ItemPosition = Obj("ItemPosition", hand).transform;
-        foreach (var field in new object[] { hand.transform, show, Renderer(hand) })
-            typeof(HandController).GetFields(BindingFlags.NonPublic | BindingFlags.Instance)
-                .First(f => f.FieldType == field.GetType()).SetValue(m.Hand, field);
+        m.Hand = SceneParts.AddHand(root, 0, -0.8f, -6);
         m.HandSkin = Sprite("HandSkin");
 
         var item = m.HandItem = Obj("HandSmoker", root, active: false);

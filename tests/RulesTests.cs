@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using static SceneKit;
@@ -39,5 +40,32 @@ public class RulesTests : GameTest
             picked.Add(main.Holder.CurrentScene);
         }
         Assert.Equal(2, picked.Count);
+    }
+
+    [Fact]
+    public void EverySmokePuffFadesIn()
+    {
+        HoneyScene honey = null;
+        var main = MainScene.Build(m =>
+        {
+            honey = HoneyScene.Build(m);
+            var smoker = honey.Manager.Smoker;
+            smoker.BeeList = honey.Manager.Bees.Take(2).ToList();
+            smoker.SceneManager = honey.Manager;
+            smoker.MoveScript = Mover(smoker.gameObject, new Vector3(3, 0, -2));
+            smoker.Smoke.gameObject.SetActive(true);
+        });
+        main.Holder.OpenScene();
+        Engine.Run(3);
+        var smoker = honey.Manager.Smoker;
+        var puff = smoker.Smoke.Sprites[0];
+        smoker.OnDrop();
+        for (int bee = 0; bee < 2; bee++)
+        {
+            smoker.OnClick();
+            Engine.Step();
+            Assert.InRange(puff.color.a, 0.1f, 0.5f);
+            Engine.Run(3.2f);
+        }
     }
 }
