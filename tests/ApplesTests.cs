@@ -218,8 +218,6 @@ public class ApplesTests : GameTest
             Assert.True(Until(() => apple.Collider2D.enabled && M.Basket.transform.position.y == -0.58f && main.IsIdle));
             Drag(apple, M.Basket);
         }
-        Assert.True(Until(() => Log.Contains("LevelDone")));
-        Assert.True(Until(() => main.Menu.activeSelf));
-        Assert.False(M.gameObject.activeSelf);
+        AssertLevelDone(main, M.gameObject);
     }
 }

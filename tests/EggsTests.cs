@@ -40,9 +40,7 @@ public class EggsTests : GameTest
         }
         Assert.All(eggs.Manager.BasketEggs, e => Assert.True(e.activeSelf));
 
-        Assert.True(Engine.RunUntil(() => Log.Contains("LevelDone"), 10));
-        Assert.True(Engine.RunUntil(() => main.Menu.activeSelf, 10));
-        Assert.False(eggs.Manager.gameObject.activeSelf);
+        AssertLevelDone(main, eggs.Manager.gameObject);
     }
 
     static System.Collections.Generic.IEnumerable<Egg> LaidEggs(EggsScene eggs)

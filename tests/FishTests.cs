@@ -142,9 +142,7 @@ public class FishTests : GameTest
         }
         Assert.Equal("0", fish.List.CounterText.text);
 
-        Assert.True(Engine.RunUntil(() => Log.Contains("LevelDone"), 10));
-        Assert.True(Engine.RunUntil(() => main.Menu.activeSelf, 10));
-        Assert.False(fish.Manager.gameObject.activeSelf);
+        AssertLevelDone(main, fish.Manager.gameObject);
     }
 
     [Fact]

@@ -33,6 +33,15 @@ public abstract class GameTest : IDisposable
         return MainScene.Build(addScenes);
     }
 
+    // The last stage is done: the level ends at SceneHolder.LevelDone, the menu comes back and the
+    // scene is put away.
+    protected void AssertLevelDone(MainScene main, GameObject scene)
+    {
+        Assert.True(Engine.RunUntil(() => Log.Contains("LevelDone"), 10));
+        Assert.True(Engine.RunUntil(() => main.Menu.activeSelf, 10));
+        Assert.False(scene.activeSelf);
+    }
+
     public void Dispose()
     {
         File.Delete(_prefs);

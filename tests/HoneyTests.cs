@@ -76,9 +76,7 @@ public class HoneyTests : GameTest
         }
         Assert.Equal(3, stages[4].CurrentProgress);
 
-        Assert.True(Engine.RunUntil(() => Log.Contains("LevelDone"), 10));
-        Assert.True(Engine.RunUntil(() => main.Menu.activeSelf, 10));
-        Assert.False(honey.Root.activeSelf);
+        AssertLevelDone(main, honey.Root);
     }
 
     static bool Arrived(Reset bee)

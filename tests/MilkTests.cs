@@ -153,9 +153,7 @@ public class MilkTests : GameTest
         Assert.True(Engine.RunUntil(() => milk.Manager.Stages[3].CurrentProgress == 4, 2));
         Assert.Equal(new Vector3(0.7f, 0.7f, 1), milk.Basket.transform.localScale);
 
-        Assert.True(Engine.RunUntil(() => Log.Contains("LevelDone"), 10));
-        Assert.True(Engine.RunUntil(() => main.Menu.activeSelf, 10));
-        Assert.False(milk.Manager.gameObject.activeSelf);
+        AssertLevelDone(main, milk.Manager.gameObject);
     }
 
     // Lets what the last step started begin, then waits until nothing holds the input.

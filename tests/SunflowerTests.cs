@@ -68,9 +68,7 @@ public class SunflowerTests : GameTest
             Assert.Equal(i + 1, m.Stages[3].CurrentProgress);
         }
 
-        Assert.True(Engine.RunUntil(() => Log.Contains("LevelDone"), 10));
-        Assert.True(Engine.RunUntil(() => main.Menu.activeSelf, 10));
-        Assert.False(m.gameObject.activeSelf);
+        AssertLevelDone(main, m.gameObject);
     }
 }
 

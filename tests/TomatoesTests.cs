@@ -206,8 +206,6 @@ public class TomatoesTests : GameTest
             Assert.Equal(i + 1, Progress(4));
         }
 
-        Assert.True(Engine.RunUntil(() => Log.Contains("LevelDone"), 10));
-        Assert.True(Engine.RunUntil(() => main.Menu.activeSelf, 10));
-        Assert.False(_m.gameObject.activeSelf);
+        AssertLevelDone(main, _m.gameObject);
     }
 }

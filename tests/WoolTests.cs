@@ -133,9 +133,7 @@ public class WoolTests : GameTest
             Assert.Equal(i + 1, manager.Stages[2].CurrentProgress);
         }
 
-        Assert.True(Engine.RunUntil(() => Log.Contains("LevelDone"), 10));
-        Assert.True(Engine.RunUntil(() => main.Menu.activeSelf, 10));
-        Assert.False(manager.gameObject.activeSelf);
+        AssertLevelDone(main, manager.gameObject);
     }
 
     [Fact]
