@@ -91,10 +91,8 @@ public class CarrotsTests : GameTest
     [Fact]
     public void MolesTappedSeedsSownHolesWateredAndCarrotsInTheBasketToLevelDone()
     {
-        CarrotsScene carrots = null;
-        var main = MainScene.Build(m => carrots = CarrotsScene.Build(m));
+        var main = Open(CarrotsScene.Build, out var carrots);
         var manager = carrots.Manager;
-        main.Holder.OpenScene();
 
         var waves = new List<int>();
         while (!manager.Stages[0].IsDone)
@@ -154,10 +152,8 @@ public class CarrotsTests : GameTest
     [Fact]
     public void SowingResumesOnAPlotLeftMidwayAndASeedLetGoOnAPlotFinishesThereThenComesBack()
     {
-        CarrotsScene carrots = null;
-        var main = MainScene.Build(m => carrots = CarrotsScene.Build(m));
+        var main = Open(CarrotsScene.Build, out var carrots);
         var manager = carrots.Manager;
-        main.Holder.OpenScene();
         Assert.True(Engine.RunUntil(() => Moles(carrots).Any(), 5));
         manager.FinishStage();
         var seeds = Seeds(main, manager);

@@ -8,9 +8,7 @@ public class EggsTests : GameTest
     [Fact]
     public void WormsFeedTheHensTheyLayEggsAndTheEggsFillTheBasketToLevelDone()
     {
-        EggsScene eggs = null;
-        var main = MainScene.Build(m => eggs = EggsScene.Build(m));
-        main.Holder.OpenScene();
+        var main = Open(m => EggsScene.Build(m), out var eggs);
         Assert.True(Engine.RunUntil(() => eggs.Worms.transform.childCount == 1, 5));
 
         for (int i = 0; i < 4; i++)

@@ -103,9 +103,7 @@ public class FishTests : GameTest
     [Fact]
     public void TapsCastTheRodCaughtFishStackOnTheListThenGoDraggedIntoTheBasketToLevelDone()
     {
-        FishScene fish = null;
-        var main = MainScene.Build(m => fish = FishScene.Build(m, 3, FishType.Perch, FishType.Carp, FishType.Pike));
-        main.Holder.OpenScene();
+        var main = Open(m => FishScene.Build(m, 3, FishType.Perch, FishType.Carp, FishType.Pike), out var fish);
         var stage1 = fish.Manager.Stages[0];
 
         for (int i = 0; i < 3; i++)
@@ -148,9 +146,7 @@ public class FishTests : GameTest
     [Fact]
     public void AFishThatSwimsPastReachesRespawnAndComesRoundAgain()
     {
-        FishScene fish = null;
-        var main = MainScene.Build(m => fish = FishScene.Build(m, 1, FishType.Perch));
-        main.Holder.OpenScene();
+        var main = Open(m => FishScene.Build(m, 1, FishType.Perch), out var fish);
         var perch = fish.Boat.FishList[0];
         Assert.True(Engine.RunUntil(() => perch.gameObject.activeSelf, 5));
         Assert.True(Engine.RunUntil(() => !perch.gameObject.activeSelf, 10));

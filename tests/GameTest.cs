@@ -33,6 +33,16 @@ public abstract class GameTest : IDisposable
         return MainScene.Build(addScenes);
     }
 
+    // The main scene with one mini-game scene, opened as the menu's cloud would open it.
+    protected static MainScene Open<T>(Func<MainScene, T> build, out T scene)
+    {
+        T built = default;
+        var main = MainScene.Build(m => built = build(m));
+        scene = built;
+        main.Holder.OpenScene();
+        return main;
+    }
+
     // The last stage is done: the level ends at SceneHolder.LevelDone, the menu comes back and the
     // scene is put away.
     protected void AssertLevelDone(MainScene main, GameObject scene)

@@ -98,10 +98,8 @@ public class MilkTests : GameTest
     [Fact]
     public void TheCowEatsTheHayGivesTwoCansAndTheBottlesFillTheBasketToLevelDone()
     {
-        MilkScene milk = null;
-        var main = MainScene.Build(m => milk = MilkScene.Build(m));
+        var main = Open(MilkScene.Build, out var milk);
         var cow = milk.Cow;
-        main.Holder.OpenScene();
         Settle(main);
         Engine.Run(1.5f);
 

@@ -9,10 +9,8 @@ public class SunflowerTests : GameTest
     [Fact]
     public void TheTractorSowsTheHolesTheHoseWatersThemTheCrowsAreChasedAndTheSunflowersFillTheBasket()
     {
-        SunflowerScene s = null;
-        var main = MainScene.Build(m => s = SunflowerScene.Build(m));
+        var main = Open(SunflowerScene.Build, out var s);
         var m = s.Manager;
-        main.Holder.OpenScene();
 
         for (int i = 0; i < 7; i++)
         {

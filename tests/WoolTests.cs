@@ -100,10 +100,8 @@ public class WoolTests : GameTest
     [Fact]
     public void ThreeSheepShornTheWoolSpunAndTheBallsFillTheBasketToLevelDone()
     {
-        WoolScene wool = null;
-        var main = MainScene.Build(m => wool = WoolScene.Build(m));
+        var main = Open(WoolScene.Build, out var wool);
         var manager = wool.Manager;
-        main.Holder.OpenScene();
 
         for (int i = 0; i < 3; i++)
         {
@@ -139,10 +137,8 @@ public class WoolTests : GameTest
     [Fact]
     public void AClipperDraggedOffAPatchPausesItAndBackOnFinishesItForOneUnit()
     {
-        WoolScene wool = null;
-        var main = MainScene.Build(m => wool = WoolScene.Build(m));
+        var main = Open(WoolScene.Build, out var wool);
         var manager = wool.Manager;
-        main.Holder.OpenScene();
         var patch = manager.Sheep[0].SheepWools[0];
         Assert.True(Engine.RunUntil(() => manager.Sheep[0].transform.position.x == -0.3f && main.IsIdle, 10));
 
