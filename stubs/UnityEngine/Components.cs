@@ -13,10 +13,9 @@ namespace UnityEngine
     {
         public static float deltaTime { get; internal set; }
         public static float unscaledDeltaTime { get { return deltaTime; } }
-        public static float time { get { return (float)Engine.Now; } }
     }
 
-    public enum LogType { Error, Assert, Warning, Log, Exception }
+    public enum LogType { Error, Warning, Log, Exception }
 
     public static class Debug
     {
@@ -169,7 +168,7 @@ namespace UnityEngine
         public bool enabled = true;
     }
 
-    public enum SpriteMaskInteraction { None, VisibleInsideMask, VisibleOutsideMask }
+    public enum SpriteMaskInteraction { None, VisibleInsideMask }
 
     public class SpriteRenderer : Renderer
     {
@@ -238,7 +237,6 @@ namespace UnityEngine
 
         // With no controller asset, a state's tag is its name.
         public bool IsTag(string tag) { return _name == tag; }
-        public bool IsName(string name) { return _name == name; }
     }
 
     // Keeps its parameters; its state changes only through Play, the host playing the state
@@ -257,7 +255,7 @@ namespace UnityEngine
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(state); }
     }
 
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+    public enum TextAnchor { UpperRight, MiddleLeft, MiddleRight }
 
     public class GUIStyleState
     {
@@ -344,8 +342,5 @@ namespace UnityEngine.UI
         public string text = "";
     }
 
-    public class Image : Behaviour
-    {
-        public Sprite sprite;
-    }
+    public class Image : Behaviour { }
 }

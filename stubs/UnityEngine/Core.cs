@@ -18,8 +18,6 @@ namespace UnityEngine
 
         public virtual string name { get { return _name; } set { _name = value; } }
 
-        public int GetInstanceID() { return _id; }
-
         static bool IsNull(Object o) { return o is null || o.destroyed; }
 
         public static bool operator ==(Object a, Object b)
@@ -35,8 +33,6 @@ namespace UnityEngine
         public override bool Equals(object other) { return other is Object o ? this == o : other == null && IsNull(this); }
 
         public override int GetHashCode() { return _id; }
-
-        public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
         public static void Destroy(Object obj, float t = 0f)
         {
@@ -169,23 +165,6 @@ namespace UnityEngine
             return components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed);
         }
 
-        public T[] GetComponents<T>()
-        {
-            return components.Where(c => !c.destroyed).OfType<T>().ToArray();
-        }
-
-        public T GetComponentInChildren<T>()
-        {
-            var own = GetComponent<T>();
-            if (own != null) return own;
-            foreach (Transform child in transform)
-            {
-                var found = child.gameObject.GetComponentInChildren<T>();
-                if (found != null) return found;
-            }
-            return default;
-        }
-
         public void SendMessage(string methodName, object value)
         {
             foreach (var mb in components.OfType<MonoBehaviour>().ToList())
@@ -204,10 +183,6 @@ namespace UnityEngine
 
         public bool CompareTag(string value) { return _gameObject.CompareTag(value); }
         public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
-        public T[] GetComponents<T>() { return _gameObject.GetComponents<T>(); }
-        public T GetComponentInChildren<T>() { return _gameObject.GetComponentInChildren<T>(); }
-        public void SendMessage(string methodName, object value) { _gameObject.SendMessage(methodName, value); }
     }
 
     public class Behaviour : Component
@@ -329,7 +304,6 @@ namespace UnityEngine
         internal static bool quit;
 
         public static bool IsQuit { get { return quit; } }
-        public static float TimeNow { get { return (float)Now; } }
 
         // Destroys every object and starts time again: a new, empty world.
         public static void Reset()
