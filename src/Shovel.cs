@@ -79,6 +79,7 @@ public class Shovel : MonoBehaviour
         _isEnd = true;
         _isDirt = false;
         Collider2D.enabled = false;
+        MoveScript.StopMove();
         MoveScript.enabled = false;
         DragBehaviour.enabled = false;
 

@@ -134,10 +134,10 @@ public class Tree : Reset
         yield return 0;
 
         UpdateProgress();
+        GroundDropzone.SetActiveDragItem(true);
+        
         if (_currentEarthIndex >= 3)
             GroundDropzone.DragItem.GetComponent<Shovel>().End();
-
-        GroundDropzone.SetActiveDragItem(true);
     }
 
     private void OnTriggerEnter2D(Collider2D other)

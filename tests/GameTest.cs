@@ -23,12 +23,14 @@ public abstract class GameTest : IDisposable
             Log.Add(message);
             if (type == LogType.Exception) _exceptions.Add(message);
         };
+        YPurchaseBridge.PayForTests(false);
         SceneKit.NewWorld();
     }
 
     // A second start of the game over the same saved values.
     protected MainScene Restart(Action<MainScene> addScenes = null)
     {
+        PlayerPrefs.FilePath = _prefs;
         SceneKit.NewWorld();
         return MainScene.Build(addScenes);
     }

@@ -100,7 +100,6 @@ namespace UnityEngine
 
         public Transform transform { get; }
         public string tag { get; set; } = "Untagged";
-        public int layer { get; set; }
         public GameObject gameObject { get { return this; } }
 
         public GameObject() : this("New Game Object") { }

@@ -297,16 +297,10 @@ namespace UnityEngine
     {
         Keyframe[] _keys;
 
-        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-
-        public Keyframe[] keys
+        public AnimationCurve(params Keyframe[] keys)
         {
-            get => (Keyframe[])_keys.Clone();
-            set
-            {
-                _keys = value == null ? new Keyframe[0] : (Keyframe[])value.Clone();
-                Array.Sort(_keys, (p, q) => p.time.CompareTo(q.time));
-            }
+            _keys = (Keyframe[])keys.Clone();
+            Array.Sort(_keys, (p, q) => p.time.CompareTo(q.time));
         }
 
         public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)

@@ -90,7 +90,6 @@ namespace UnityEngine.EventSystems
     public class PointerEventData
     {
         public Vector2 position;
-        public Vector2 pressPosition;
         public GameObject pointerPress;
         public GameObject pointerDrag;
         public bool dragging;
@@ -161,7 +160,6 @@ namespace UnityEngine.EventSystems
             _pointer = new PointerEventData
             {
                 position = screen,
-                pressPosition = screen,
                 pointerPress = Handler<IPointerClickHandler>(hit),
                 pointerDrag = Handler<IDragHandler>(hit)
             };
@@ -188,14 +186,14 @@ namespace UnityEngine.EventSystems
             var data = _pointer;
             data.position = screen;
             var hit = Raycast(screen);
-            if (data.dragging)
-            {
-                Execute<IDropHandler>(Handler<IDropHandler>(hit), h => h.OnDrop(data));
-                Execute<IEndDragHandler>(data.pointerDrag, h => h.OnEndDrag(data));
-            }
+            // A release is a click on what was pressed, or else a drop; then the drag ends.
             if (data.pointerPress != null && (!data.dragging || data.pointerPress == data.pointerDrag)
                 && Handler<IPointerClickHandler>(hit) == data.pointerPress)
                 Execute<IPointerClickHandler>(data.pointerPress, h => h.OnPointerClick(data));
+            else if (data.dragging)
+                Execute<IDropHandler>(Handler<IDropHandler>(hit), h => h.OnDrop(data));
+            if (data.dragging)
+                Execute<IEndDragHandler>(data.pointerDrag, h => h.OnEndDrag(data));
             _pointer = null;
         }
 

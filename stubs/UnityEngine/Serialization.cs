@@ -41,7 +41,7 @@ namespace UnityEngine
         static GameObject CopyObjects(GameObject source, Transform parent, Dictionary<Object, Object> map,
             List<KeyValuePair<Component, Component>> pairs)
         {
-            var copy = new GameObject(source.name, parent != null && source.activeSelf) { tag = source.tag, layer = source.layer };
+            var copy = new GameObject(source.name, parent != null && source.activeSelf) { tag = source.tag };
             map[source] = copy;
             map[source.transform] = copy.transform;
             if (parent != null) copy.transform.SetParent(parent, false);
