@@ -34,11 +34,14 @@ public class CameraManager : MonoBehaviour
         // Stops any move in progress so it cannot pull the camera away after the jump.
         StopAllCoroutines();
         _transform.position = SceneCameraPosition;
+        action?.Invoke();
     }
     
     public void SetMenuCamera(Action action = null)
     {
+        StopAllCoroutines();
         _transform.position = MenuCameraPosition;
+        action?.Invoke();
     }
 
     public void MoveToStart(Action action = null)

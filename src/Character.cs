@@ -43,6 +43,7 @@ public class Character : Reset
         {
             case CharacterMove.Start:
                 // Start only places the character and starts no walk.
+                CharacterAnimator.SetBool("IsWalk", false);
                 Transform.position = StartPosition;
                 break;
             case CharacterMove.NextLevel:
@@ -89,8 +90,8 @@ public class Character : Reset
     {
         // Emitted particles are switched off with the object after 2 seconds, whatever count was
         // requested.
-        CoinParticles.Emit(count);
         CoinParticles.gameObject.SetActive(true);
+        CoinParticles.Emit(count);
         StartCoroutine(DisableParicles());
     }
 

@@ -84,6 +84,8 @@ public class Clipper : Reset
     /// </summary>
     private void OnTriggerStay2D(Collider2D other)
     {
+        if (IsDisabled) return;
+
         if (other.gameObject.CompareTag("Wool") && _isDrag && !_isCutting)
         {
             _isCutting = true;

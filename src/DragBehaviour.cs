@@ -43,6 +43,8 @@ public class DragBehaviour : MonoBehaviour, IDragHandler, IBeginDragHandler, IEn
 
     private bool _isSuccessfullDrop;
 
+    private bool _isReturning;
+
     public bool IsDragStarted;
 
     // Use this for initialization
@@ -57,6 +59,12 @@ public class DragBehaviour : MonoBehaviour, IDragHandler, IBeginDragHandler, IEn
     void OnDisable()
     {
         StopAllCoroutines();
+        // A return cut short here still releases the input it would have released on arrival.
+        if (_isReturning)
+        {
+            _isReturning = false;
+            GameManager.UnblockInput();
+        }
         // Disabling mid-drag still raises the end event so listeners are not left in a drag state.
         OnEndDragEvent.Invoke();
         IsDragStarted = false;
@@ -197,6 +205,7 @@ public class DragBehaviour : MonoBehaviour, IDragHandler, IBeginDragHandler, IEn
 
     public void Return()
     {
+        _isReturning = true;
         StartCoroutine(MoveToPosition(_dragPosition));
     }
 
@@ -211,6 +220,7 @@ public class DragBehaviour : MonoBehaviour, IDragHandler, IBeginDragHandler, IEn
         if (Vector3.Distance(currentPosition, destination) < 0.1f)
         {
             Transform.position = destination;
+            _isReturning = false;
             GameManager.UnblockInput();
             yield break;
         }

@@ -12,10 +12,11 @@ public class GameManager : Singleton<GameManager>
     // Managers
     public SoundManager SoundManager;
     /// <summary>
-    /// _isTimeBlock keeps a timed block in place even if UnblockInput is called before the time
+    /// _timeBlocks keeps timed blocks in place even if UnblockInput is called before their time
     /// runs out.
     /// </summary>
-    bool _isBlockInput, _isTimeBlock;
+    bool _isBlockInput;
+    int _timeBlocks;
 
 
     public static void BlockInput()
@@ -28,15 +29,14 @@ public class GameManager : Singleton<GameManager>
         _StartCoroutine(Instance._BlockInputForTime(time));
     }
     /// <summary>
-    /// A second timed block that ends first clears _isTimeBlock and unblocks input early, because
-    /// the flag is shared.
+    /// Overlapping timed blocks are counted, so input is unblocked only when the last one ends.
     /// </summary>
     IEnumerator _BlockInputForTime(float time)
     {
         BlockInput();
-        _isTimeBlock = true;
+        _timeBlocks++;
         yield return new WaitForSeconds(time);
-        _isTimeBlock = false;
+        _timeBlocks--;
         UnblockInput();
     }
     /// <summary>
@@ -44,7 +44,7 @@ public class GameManager : Singleton<GameManager>
     /// </summary>
     public static void UnblockInput()
     {
-        if (Instance._isTimeBlock)
+        if (Instance._timeBlocks > 0)
             return;
 
         GeneralSettings.IsBlockInput = false;

@@ -40,8 +40,8 @@ public class HexGrid : MonoBehaviour
 
                 // Converts vector2 offset to vector3 worldspace based
                 Vector3 Position = new Vector3(Offset.x, Offset.y, 0);
-                Position.x += BottomLeft.x/2.0f;
-                Position.y += BottomLeft.y/2.0f;
+                Position.x += BottomLeft.x;
+                Position.y += BottomLeft.y;
                 Grids.Add(Position);
             }
         }

@@ -20,6 +20,7 @@ public abstract class BaseSceneManager : MonoBehaviour
     public List<IStageChange> StageChangeList = new List<IStageChange>();
     protected List<IResetable> ResetList = new List<IResetable>();
     protected SceneStage CurrentStage;
+    private bool _isLevelEnd;
     [Header("Level End")]
     public SceneHolder SceneHolder;
     public Reset Basket;
@@ -87,6 +88,9 @@ public abstract class BaseSceneManager : MonoBehaviour
             var nextStage = (StageType)nextIndex;
             if (nextIndex >= Stages.Count)
             {                
+                // A progress after the level end is counted but ends nothing again.
+                if (_isLevelEnd) return;
+                _isLevelEnd = true;
                 UpdateStage(StageType.LevelEnd);
                 StartCoroutine(OnLevelEnd());
             }
@@ -94,8 +98,7 @@ public abstract class BaseSceneManager : MonoBehaviour
             {                
                 CurrentStage = Stages[nextIndex];
                 // Pending DelayProgress and StartFirstStage coroutines on this component are
-                // cancelled, so queued progress does not count toward the new stage. The level-end
-                // branch does not cancel them.
+                // cancelled, so queued progress does not count toward the new stage.
                 StopAllCoroutines();
                 UpdateStage(nextStage);
             }
@@ -180,6 +183,7 @@ public abstract class BaseSceneManager : MonoBehaviour
         {
             item.Reset();
         }
+        _isLevelEnd = false;
 
         GameManager.UnblockInput();
 

@@ -123,13 +123,14 @@ public class SeedBehaviour : MonoBehaviour
     }
 
     /// <summary>
-    /// Restarts sowing while still overlapping a plot after a previous sowing ended or was
-    /// cancelled.
+    /// Restarts sowing while still overlapping a plot after a previous sowing was cancelled; a
+    /// plot already sown is left alone.
     /// </summary>
     void OnTriggerStay2D(Collider2D collision)
     {
         if (!_isSeedActive)
-            if (collision.CompareTag("Dropzone"))
+            if (collision.CompareTag("Dropzone")
+                && !SeedItems.Any(x => x.Obj == collision.gameObject && x.Time >= SeedDropTime))
             {
                 StopAllCoroutines();
                 ActivateSeeds(collision.GetComponent<Dropzone>());

@@ -38,9 +38,12 @@ public class ShopManager : MonoBehaviour
 
 	public AnimationCurveBehaviour BuyCoinsScreen;
 	private bool _isBuyCoinsScreenOpen;
+
+	private Coroutine _moveCoroutine;
 	
 	private void Awake()
 	{
+		CurrentCoins = PlayerPrefs.GetInt("Coins", 0);
 		UpdateCoins();
 	}
 
@@ -443,7 +446,12 @@ public class ShopManager : MonoBehaviour
 			_currentContentIndex = Contents.Count - 1;
 		}
 		
-		StartCoroutine(MoveToPosition(new Vector3(-1 * _contentOffset * _currentContentIndex, Container.localPosition.y, Container.localPosition.z)));
+		if (_moveCoroutine != null)
+		{
+			StopCoroutine(_moveCoroutine);
+		}
+
+		_moveCoroutine = StartCoroutine(MoveToPosition(new Vector3(-1 * _contentOffset * _currentContentIndex, Container.localPosition.y, Container.localPosition.z)));
 	}
 	
 	private IEnumerator MoveToPosition(Vector3 destination)

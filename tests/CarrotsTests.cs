@@ -178,6 +178,19 @@ public class CarrotsTests : GameTest
         Assert.Equal(1, manager.Stages[1].CurrentProgress);
         Assert.True(Engine.RunUntil(() => manager.Stages[1].CurrentProgress == 2, 1));
         Assert.True(Engine.RunUntil(() => main.IsIdle && seeds.position == start, 2));
+
+        // A plot that stays after its sowing is sown once, however long the seeds stay on it.
+        var other = Obj("Plot", manager.gameObject, 0, -0.6f, -0.2f);
+        other.tag = "Dropzone";
+        Box(other, 0.3f, 0.2f);
+        int drops = 0;
+        other.AddComponent<Dropzone>().OnDropEvent.AddListener(() => drops++);
+        Engine.Run(0.1f);
+        Hold(start, other.transform.position, () =>
+        {
+            Engine.Run(1.5f);
+            Assert.Equal(1, drops);
+        });
     }
 
     static IEnumerable<GameObject> Moles(CarrotsScene carrots) => carrots.Holes.Select(h => h.Mole).Where(m => m.activeSelf);

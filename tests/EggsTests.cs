@@ -37,6 +37,8 @@ public class EggsTests : GameTest
             Assert.Equal(i + 1, eggs.Manager.Stages[1].CurrentProgress);
         }
         Assert.All(eggs.Manager.BasketEggs, e => Assert.True(e.activeSelf));
+        // A late progress after the last stage does not end the level again.
+        eggs.Manager.UpdateProgress();
 
         AssertLevelDone(main, eggs.Manager.gameObject);
     }

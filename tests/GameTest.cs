@@ -52,6 +52,7 @@ public abstract class GameTest : IDisposable
         Assert.True(Engine.RunUntil(() => Log.Contains("LevelDone"), 10));
         Assert.True(Engine.RunUntil(() => main.Menu.activeSelf, 10));
         Assert.False(scene.activeSelf);
+        Assert.Single(Log, line => line == "LevelDone");
     }
 
     public void Dispose()

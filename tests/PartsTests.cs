@@ -32,6 +32,7 @@ public class PartsTests : GameTest
         var garden = Add<GardenGenerator>(root, "Garden");
         var hex = garden.gameObject.AddComponent<HexGrid>();
         hex.X = hex.Y = 3;
+        hex.BottomLeft = new Vector3(-1, -1);
         garden.Prefab = Obj("Bush", assets);
         garden.Count = 5;
         var bubble = Add<Bubble>(assets, "Bubble");
@@ -71,6 +72,7 @@ public class PartsTests : GameTest
         var bushes = Children(garden, "Bush");
         Assert.Equal(5, bushes.Length);
         Assert.Equal(5, bushes.Select(t => t.position).Intersect(hex.GenerateGrid()).Count());
+        Assert.Equal(hex.BottomLeft, hex.GenerateGrid()[0]);
 
         bubbles.gameObject.SetActive(true);
         var first = bubbles.transform.GetChild(0);

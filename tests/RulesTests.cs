@@ -26,6 +26,23 @@ public class RulesTests : GameTest
     }
 
     [Fact]
+    public void AReturnCutShortStillFreesTheInput()
+    {
+        DragBehaviour drag = null;
+        MainScene.Build(m =>
+        {
+            var item = Obj("Item", m.Root, -1, 0, -5);
+            Box(item);
+            drag = item.AddComponent<DragBehaviour>();
+            drag.IsReturnOnFail = true;
+        });
+        Drag(new Vector3(-1, 0), new Vector3(-1, -0.8f));
+        Assert.True(GeneralSettings.IsBlockInput);
+        drag.gameObject.SetActive(false);
+        Assert.False(GeneralSettings.IsBlockInput);
+    }
+
+    [Fact]
     public void ARandomSceneCanBeAnyScene()
     {
         var main = MainScene.Build(m =>

@@ -31,6 +31,14 @@ public class ShopTests : GameTest
         Engine.Step();
         Assert.Equal(7, main.Shop.CurrentCoins);
         Assert.Equal("7", main.Shop.MainSceneCoinsText.text);
+
+        // A shop that wakes before the SceneHolder keeps the saved coins too.
+        main = Restart(m =>
+        {
+            m.Holder.transform.SetParent(m.Assets.transform);
+            m.Holder.transform.SetParent(m.Root.transform);
+        });
+        Assert.Equal(7, main.Shop.CurrentCoins);
     }
 
     [Fact]
@@ -131,6 +139,15 @@ public class ShopTests : GameTest
         Drag(start, start + new Vector3(2.1f, 0));
         Engine.Run(1);
         Assert.Equal(0f, pages.localPosition.x, 2);
+
+        // A quick right then left leaves no move pulling the other way.
+        main.Shop.MoveRight();
+        main.Shop.MoveLeft();
+        Engine.Run(1);
+        main.Shop.MoveRight();
+        main.Shop.MoveRight();
+        Engine.Run(1);
+        Assert.Equal(-5f, pages.localPosition.x, 2);
 
         main.Shop.Close();
         Assert.True(Engine.RunUntil(() => !main.Shop.gameObject.activeSelf, 2));

@@ -154,6 +154,14 @@ public class WoolTests : GameTest
         Engine.Run(1);
         Assert.False(patch.gameObject.activeSelf);
         Assert.Equal(1, manager.Stages[0].CurrentProgress);
+
+        // A disabled clipper held on wool does not cut.
+        manager.Clipper.IsDisabled = true;
+        EventSystem.PointerDown(ToScreen(patch.transform.position));
+        EventSystem.PointerMove(ToScreen(manager.Sheep[0].SheepWools[1].transform.position));
+        Engine.Step(3);
+        Assert.False(manager.Clipper.Animator.GetBool("IsCutting"));
+        EventSystem.PointerUp(ToScreen(patch.transform.position));
     }
 
     // Holds the dragged clipper on each patch in turn until it is clipped away, then lets go.
