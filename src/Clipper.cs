@@ -15,8 +15,8 @@ public class Clipper : Reset
 
     private void OnEnable()
     {
-        Singleton<GameManager>.Instance.StopRepeatSound();
-        Singleton<GameManager>.Instance.PlayFarmSound("ClipperJoin", 3);
+        GameManager.Instance.StopRepeatSound();
+        GameManager.Instance.PlayFarmSound("ClipperJoin", 3);
     }
 
     public override void ResetToDefault()
@@ -115,11 +115,11 @@ public class Clipper : Reset
 
         if (isCutting)
         {
-            Singleton<GameManager>.Instance.PlayFarmSound("ClipperWorkSound");
+            GameManager.Instance.PlayFarmSound("ClipperWorkSound");
         }
         else
         {
-            Singleton<GameManager>.Instance.StopSound(SoundType.Farm);
+            GameManager.Instance.StopSound(SoundType.Farm);
         }
     }
 }

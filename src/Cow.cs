@@ -87,8 +87,8 @@ public class Cow : Reset
     {
         GameManager.BlockInput();
         Animator.SetTrigger("IsEat");
-        Singleton<GameManager>.Instance.PlayAndRepeatSound(SoundType.Farm, "CowEat", 0, 0.9f, 4);
-        Singleton<GameManager>.Instance.PlaySoundWithDelay(SoundType.Farm, "CowSound", 1, 5f);
+        GameManager.Instance.PlayAndRepeatSound(SoundType.Farm, "CowEat", 0, 0.9f, 4);
+        GameManager.Instance.PlaySoundWithDelay(SoundType.Farm, "CowSound", 1, 5f);
         StartCoroutine(DisableHay());
         // Progress is only advanced once the animator returns to a state tagged "Idle", which also
         // unblocks input.
@@ -124,7 +124,7 @@ public class Cow : Reset
         _isFillCan = true;
         GameManager.BlockInput();
         Animator.SetTrigger("IsFillCan");
-        Singleton<GameManager>.Instance.PlayFarmSound("FillCanSound");
+        GameManager.Instance.PlayFarmSound("FillCanSound");
         Milk.SetActive(true);
 
         // The first tap only plays the fill and unblocks input; the second tap ends the cycle,
@@ -149,7 +149,7 @@ public class Cow : Reset
     {
         Move.StartMove();
         Animator.SetTrigger("IsWalk");
-        Singleton<GameManager>.Instance.PlayFarmSound("CowMove", 3);
+        GameManager.Instance.PlayFarmSound("CowMove", 3);
     }
 
     private void OnMoveDone()
@@ -225,7 +225,7 @@ public class Cow : Reset
         _fullCans.Add(fullCan);
         fullCan.SetActive(true);
         var spawnParticle = Instantiate(SpawnParticles, spawnPosition, Quaternion.identity);
-        Singleton<GameManager>.Instance.PlayFarmSound("MagicShort", 1);
+        GameManager.Instance.PlayFarmSound("MagicShort", 1);
 
         StartCoroutine(MoveCan(fullCan.transform));
         Destroy(spawnParticle, 1.0f);

@@ -49,7 +49,7 @@ public class FarmManager : MonoBehaviour
     IEnumerator ShowParticles(Transform[] transforms)
     {
         yield return new WaitForSeconds(1);
-        Singleton<GameManager>.Instance.PlayFarmSound("MagicShort");
+        GameManager.Instance.PlayFarmSound("MagicShort");
         for (int i = 0; i < transforms.Length; i++)
         {
             var trnasform = transforms[i];

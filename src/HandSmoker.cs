@@ -51,7 +51,7 @@ public class HandSmoker : MonoBehaviour
             }
 
             Smoke.ResetToDefault();
-            Singleton<GameManager>.Instance.PlayFarmSound("ActiveSmoke");
+            GameManager.Instance.PlayFarmSound("ActiveSmoke");
             // Flipping x scale turns the bee around before it flies back to its Position.
             bee.Transform.localScale = new Vector3(bee.Transform.localScale.x * -1, bee.Transform.localScale.y, bee.Transform.localScale.z);
             bee.GetComponent<Fly>().Stop();

@@ -45,7 +45,7 @@ public class Hive : Reset
         // adds progress only once.
         if (_isHiveActive && _isHiveCombActive || !_isHiveActive) return;
 
-        Singleton<GameManager>.Instance.PlayFarmSound("OpenHive");
+        GameManager.Instance.PlayFarmSound("OpenHive");
         GetComponent<BoxCollider2D>().enabled = false;
         ScaleScript.Stop();
 

@@ -74,7 +74,7 @@ public class HoneyHeath : Reset, IDragHandler
         {
             _rotationTime = 0;
             _isRotate = true;
-            Singleton<GameManager>.Instance.PlayRepeatSound("MoveHoneyHeathHandle");
+            GameManager.Instance.PlayRepeatSound("MoveHoneyHeathHandle");
             StartCoroutine(Rotate(2f, _honeyCombStartPosition));
         }
     }
@@ -90,7 +90,7 @@ public class HoneyHeath : Reset, IDragHandler
         // progress is counted exactly once.
         if (_step >= duration)
         {
-            Singleton<GameManager>.Instance.StopRepeatSound();
+            GameManager.Instance.StopRepeatSound();
             _isRotate = false;
 
             Dropzone.Reset();
@@ -102,7 +102,7 @@ public class HoneyHeath : Reset, IDragHandler
             SceneManager.UpdateProgress();
 
             Transform particles = Instantiate(Particles, Transform.position, Quaternion.identity);
-            Singleton<GameManager>.Instance.PlayFarmSound("MagicShort");
+            GameManager.Instance.PlayFarmSound("MagicShort");
             Destroy(particles.gameObject, 1f);
             yield break;
         }
@@ -125,7 +125,7 @@ public class HoneyHeath : Reset, IDragHandler
         }
         else
         {
-            Singleton<GameManager>.Instance.StopRepeatSound();
+            GameManager.Instance.StopRepeatSound();
             _isRotate = false;
         }
     }

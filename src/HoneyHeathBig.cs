@@ -22,7 +22,7 @@ public class HoneyHeathBig : Reset
     private void OnEnable()
     {
         EmptyJar.gameObject.SetActive(true);
-        Singleton<GameManager>.Instance.PlaySoundWithDelay(SoundType.Farm, "JarJoinLong", 0, 1.2f);
+        GameManager.Instance.PlaySoundWithDelay(SoundType.Farm, "JarJoinLong", 0, 1.2f);
     }
 
     public override void ResetToDefault()
@@ -67,10 +67,10 @@ public class HoneyHeathBig : Reset
         // counts the jar being filled.
         _currentJarIndex++;
         Animator.SetTrigger("IsFill");
-        Singleton<GameManager>.Instance.PlayFarmSound("FlowingHoney");
+        GameManager.Instance.PlayFarmSound("FlowingHoney");
 
         yield return new WaitForSeconds(1);
-        Singleton<GameManager>.Instance.PlayFarmSound("CloseJarTopGlass");
+        GameManager.Instance.PlayFarmSound("CloseJarTopGlass");
 
         yield return new WaitForSeconds(1.5f);
 
@@ -79,7 +79,7 @@ public class HoneyHeathBig : Reset
         // Full jars are parented to TrashHolder so the scene reset destroys them.
         GameObject obj = Instantiate(FullJar, CanPosition, Quaternion.identity, TrashHolder);
         obj.gameObject.SetActive(true);
-        Singleton<GameManager>.Instance.PlaySoundWithDelay(SoundType.Farm, "JarLeftLong", 1, 1.2f);
+        GameManager.Instance.PlaySoundWithDelay(SoundType.Farm, "JarLeftLong", 1, 1.2f);
         obj.GetComponent<Move>().StartMove();
 
         _isFill = false;
@@ -93,7 +93,7 @@ public class HoneyHeathBig : Reset
         // progress updates.
         if (_currentJarIndex < MaxJarCount)
         {
-            Singleton<GameManager>.Instance.PlaySoundWithDelay(SoundType.Farm, "JarJoinLong", 0, 1.2f);
+            GameManager.Instance.PlaySoundWithDelay(SoundType.Farm, "JarJoinLong", 0, 1.2f);
             EmptyJar.gameObject.SetActive(true);
         }
     }

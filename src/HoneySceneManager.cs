@@ -73,7 +73,7 @@ public class HoneySceneManager : BaseSceneManager
                 // least ten entries in the index order used here.
                 if (progress == 1)
                 {
-                    Singleton<GameManager>.Instance.PlayRepeatSound("FlyBeeSoundMany");
+                    GameManager.Instance.PlayRepeatSound("FlyBeeSoundMany");
                     Bees[1].gameObject.SetActive(true);
                     Bees[2].gameObject.SetActive(true);
                 }
@@ -93,7 +93,7 @@ public class HoneySceneManager : BaseSceneManager
                 // The looping swarm sound stops only once the stage is complete.
                 if (CurrentStage.IsDone)
                 {
-                    Singleton<GameManager>.Instance.StopRepeatSound();
+                    GameManager.Instance.StopRepeatSound();
                 }
                 break;
         }
@@ -110,8 +110,8 @@ public class HoneySceneManager : BaseSceneManager
                 ProgressBar.Show();
                 Hand.SetSkin(HandSkin);
                 Hand.SetItem(HandItem, Vector3.zero, true);
-                Singleton<GameManager>.Instance.PlayFarmSound("HandWithSmoker");
-                Singleton<GameManager>.Instance.PlayRepeatSound("FlyBeeSound");
+                GameManager.Instance.PlayFarmSound("HandWithSmoker");
+                GameManager.Instance.PlayRepeatSound("FlyBeeSound");
                 Hand.gameObject.SetActive(true);
                 break;
 
@@ -131,7 +131,7 @@ public class HoneySceneManager : BaseSceneManager
                     hive.ActivateHoneyComb();
                 }
 
-                Singleton<GameManager>.Instance.PlayFarmSound("HoneyHeathJoin");
+                GameManager.Instance.PlayFarmSound("HoneyHeathJoin");
 
                 HoneyHeath.gameObject.SetActive(true);
                 

@@ -64,7 +64,7 @@ public class MilkSceneManager : BaseSceneManager
                 break;
             case StageType.Stage2:
                 CansHolder.gameObject.SetActive(true);
-                Singleton<GameManager>.Instance.PlayAndRepeatSound(SoundType.Farm, "3CansApper", 3, 0.6f, 2);
+                GameManager.Instance.PlayAndRepeatSound(SoundType.Farm, "3CansApper", 3, 0.6f, 2);
                 if (IsTestTable)
                 {
                     FinishStage();
@@ -75,7 +75,7 @@ public class MilkSceneManager : BaseSceneManager
                 // Plays the spawn effect where the basket appears.
                 ShowSpawnPrefab(CanBasket.Position);
                 CanBasket.gameObject.SetActive(true);
-                Singleton<GameManager>.Instance.PlaySecondSound(SoundType.Farm, "BasketJoin");
+                GameManager.Instance.PlaySecondSound(SoundType.Farm, "BasketJoin");
                 if (IsTestTable)
                 {
                     foreach (var can in Hans)
@@ -88,10 +88,10 @@ public class MilkSceneManager : BaseSceneManager
                 break;
             case StageType.Stage4:
                 CanBasket.GetComponent<Move>().StartMove();
-                Singleton<GameManager>.Instance.PlaySecondSound(SoundType.Farm, "BasketLeft");
+                GameManager.Instance.PlaySecondSound(SoundType.Farm, "BasketLeft");
                 Basket.gameObject.SetActive(true);
                 Table.gameObject.SetActive(true);
-                Singleton<GameManager>.Instance.PlayFarmSound("MilkTableMove", 2);
+                GameManager.Instance.PlayFarmSound("MilkTableMove", 2);
                 break;
         }
     }
@@ -99,7 +99,7 @@ public class MilkSceneManager : BaseSceneManager
     private void ShowSpawnPrefab(Vector3 position)
     {
         var prefab = Instantiate(SpawnPrefab, position, Quaternion.identity);
-        Singleton<GameManager>.Instance.PlayFarmSound("MainMagic", 3);
+        GameManager.Instance.PlayFarmSound("MainMagic", 3);
         // The effect object is destroyed after one second.
         Destroy(prefab.gameObject, 1.0f);
     }

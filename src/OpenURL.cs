@@ -5,7 +5,7 @@ public class OpenURL : MonoBehaviour
 {
     public void Open()
     {
-        Singleton<GameManager>.Instance.PlaySound(SoundType.UI, "WebSiteButton");
+        GameManager.Instance.PlaySound(SoundType.UI, "WebSiteButton");
         
         StartCoroutine("Click");
     }

@@ -3,7 +3,7 @@ using System.Collections;
 
 public class Rate : MonoBehaviour {
 	public void RateUs() {
-		Singleton<GameManager>.Instance.PlaySound (SoundType.UI, "RateButton");
+		GameManager.Instance.PlaySound (SoundType.UI, "RateButton");
 		
 		StartCoroutine("Click");
 	}

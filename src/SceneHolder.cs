@@ -77,7 +77,7 @@ public class SceneHolder : MonoBehaviour
     void Start()
     {
 
-        Singleton<GameManager>.Instance.PlaySound(SoundType.Background, "StartScene");
+        GameManager.Instance.PlaySound(SoundType.Background, "StartScene");
         if (YManager.Create())
         {
             YPurchaseBridge.Create();
@@ -170,18 +170,18 @@ public class SceneHolder : MonoBehaviour
         var position = CurrentScene.Character.BasketPosition;
         Basket.SetParent(position.parent);
         Basket.StartMove(position.position.x, position.position.y, position.position.z);
-        Singleton<GameManager>.Instance.PlayFarmSound("BasketLeft", 2);
+        GameManager.Instance.PlayFarmSound("BasketLeft", 2);
         yield return new WaitForSeconds(1.5f);
         Vector3 coinPosition = CurrentScene.Character.Transform.position;
         SpawnCoin(coinPosition);
         yield return new WaitForSeconds(0.5f);
-        Singleton<GameManager>.Instance.PlayFarmSound("GainCoins", 3);
+        GameManager.Instance.PlayFarmSound("GainCoins", 3);
         SpawnCoin(coinPosition);
         yield return new WaitForSeconds(0.5f);
-        Singleton<GameManager>.Instance.PlayFarmSound("GainCoins", 3);
+        GameManager.Instance.PlayFarmSound("GainCoins", 3);
         SpawnCoin(coinPosition);
         yield return new WaitForSeconds(0.5f);
-        Singleton<GameManager>.Instance.PlayFarmSound("GainCoins", 3);
+        GameManager.Instance.PlayFarmSound("GainCoins", 3);
         ShopManager.AddCoins(CurrentScene.GetReward());
         CurrentScene.Character.HideCloud();
 
@@ -216,10 +216,10 @@ public class SceneHolder : MonoBehaviour
         CurrentScene.Scene.gameObject.SetActive(false);
         ReturnButton.SetActive(false);
         MainScene.SetActive(true);
-        Singleton<GameManager>.Instance.StopSecondSound(SoundType.UI);
-        Singleton<GameManager>.Instance.PlaySecondSound(SoundType.UI, "SingingBirds");
-        Singleton<GameManager>.Instance.PlaySound(SoundType.Background, "GameChooseMenu");
-        Singleton<GameManager>.Instance.StopRepeatSound();
+        GameManager.Instance.StopSecondSound(SoundType.UI);
+        GameManager.Instance.PlaySecondSound(SoundType.UI, "SingingBirds");
+        GameManager.Instance.PlaySound(SoundType.Background, "GameChooseMenu");
+        GameManager.Instance.StopRepeatSound();
     }
 
     public void OpenScene(int index)
@@ -254,9 +254,9 @@ public class SceneHolder : MonoBehaviour
                 
             }, GameManager.UnblockInput));
 
-        Singleton<GameManager>.Instance.StopSecondSound(SoundType.UI);
-        Singleton<GameManager>.Instance.StopSound(SoundType.Background);
-        Singleton<GameManager>.Instance.PlaySound(SoundType.Random);
+        GameManager.Instance.StopSecondSound(SoundType.UI);
+        GameManager.Instance.StopSound(SoundType.Background);
+        GameManager.Instance.PlaySound(SoundType.Random);
     }
 
     public void OnReturnClick()
@@ -267,7 +267,7 @@ public class SceneHolder : MonoBehaviour
         }
 
         GameManager.BlockInput();
-        Singleton<GameManager>.Instance.PlaySound(SoundType.UI, "BackButton");
+        GameManager.Instance.PlaySound(SoundType.UI, "BackButton");
         StartCoroutine(Fade.BeginFade(() =>
         {
             YManager.InterstitialShow();
@@ -303,7 +303,7 @@ public class SceneHolder : MonoBehaviour
     IEnumerator _OnPlayClick()
     {
         IsMenuScene = true;;
-        Singleton<GameManager>.Instance.PlaySound(SoundType.UI, "EnterButton");
+        GameManager.Instance.PlaySound(SoundType.UI, "EnterButton");
         yield return new WaitForSeconds(0.8f);
         LeftButtons.StartAnimate();
         RightButtons.StartAnimate();
@@ -320,8 +320,8 @@ public class SceneHolder : MonoBehaviour
            ShopButton.Revert();
            SceneCoins.Revert();
 
-                Singleton<GameManager>.Instance.PlaySecondSound(SoundType.UI, "SingingBirds");
-                Singleton<GameManager>.Instance.PlaySound(SoundType.Background, "GameChooseMenu");
+                GameManager.Instance.PlaySecondSound(SoundType.UI, "SingingBirds");
+                GameManager.Instance.PlaySound(SoundType.Background, "GameChooseMenu");
         }, GameManager.UnblockInput));
     }
 
@@ -347,7 +347,7 @@ public class SceneHolder : MonoBehaviour
         }
 
         GameManager.BlockInput();
-        Singleton<GameManager>.Instance.PlaySound(SoundType.UI, "BackButton");
+        GameManager.Instance.PlaySound(SoundType.UI, "BackButton");
         ReturnToStartButton.StartAnimate();
         ShopButton.StartAnimate();
         SceneCoins.StartAnimate();
@@ -363,8 +363,8 @@ public class SceneHolder : MonoBehaviour
            RightButtons.Revert();
            PlayButton.Revert();
            PlayButtonAnimator.enabled = true;
-           Singleton<GameManager>.Instance.StopSecondSound(SoundType.UI);
-           Singleton<GameManager>.Instance.PlaySound(SoundType.Background, "StartScene");
+           GameManager.Instance.StopSecondSound(SoundType.UI);
+           GameManager.Instance.PlaySound(SoundType.Background, "StartScene");
         }, GameManager.UnblockInput));
 
     }

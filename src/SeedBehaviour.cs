@@ -67,7 +67,7 @@ public class SeedBehaviour : MonoBehaviour
         // Keeps the seed in place while sowing instead of snapping back on drag end.
         DragBehaviour.IsReturnOnFail = false;
         DropSeeds.gameObject.SetActive(true);
-        Singleton<GameManager>.Instance.PlayFarmSound("SeedsSoundLong");
+        GameManager.Instance.PlayFarmSound("SeedsSoundLong");
         // Item time is never reset, so a plot that once reached SeedDropTime finishes immediately
         // on later visits.
         while (item.Time < SeedDropTime)
@@ -96,7 +96,7 @@ public class SeedBehaviour : MonoBehaviour
 
     public void DeactivateSeeds()
     {
-        Singleton<GameManager>.Instance.StopSound(SoundType.Farm);
+        GameManager.Instance.StopSound(SoundType.Farm);
         _currentSeedItem = null;
         StopAllCoroutines();
         _isSeedActive = false;

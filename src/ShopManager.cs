@@ -91,7 +91,7 @@ public class ShopManager : MonoBehaviour
 
 		if (itemType == ShopItemType.Coin)
 		{
-            Singleton<GameManager>.Instance.PlaySound(SoundType.UI, "WhenBuyCoins");
+            GameManager.Instance.PlaySound(SoundType.UI, "WhenBuyCoins");
 
             if (item.s_identifier == Enums.BuyMoney.buymoney_Rewarded)
             {
@@ -117,7 +117,7 @@ public class ShopManager : MonoBehaviour
 
 		if (!item.IsBought)
 		{
-            Singleton<GameManager>.Instance.PlaySound(SoundType.UI, "WhenBuyCouns_MainSound");
+            GameManager.Instance.PlaySound(SoundType.UI, "WhenBuyCouns_MainSound");
             CurrentCoins -= itemCost;
         }
 
@@ -330,7 +330,7 @@ public class ShopManager : MonoBehaviour
 
 	private IEnumerator _OpenBuyCoinsScreen()
 	{
-        Singleton<GameManager>.Instance.PlaySound(SoundType.UI, "OpenMenuSound");
+        GameManager.Instance.PlaySound(SoundType.UI, "OpenMenuSound");
 
         GameManager.BlockInput();
 		_isBuyCoinsScreenOpen = true;
@@ -353,7 +353,7 @@ public class ShopManager : MonoBehaviour
 	
 	private IEnumerator _CloseBuyCoinsScreen()
 	{
-        Singleton<GameManager>.Instance.PlaySound(SoundType.UI, "CloseMenuSound");
+        GameManager.Instance.PlaySound(SoundType.UI, "CloseMenuSound");
 
         _isBuyCoinsScreenOpen = false;
 		
@@ -385,7 +385,7 @@ public class ShopManager : MonoBehaviour
 
 		_isClosing = true;
 
-        Singleton<GameManager>.Instance.PlaySound(SoundType.UI, "CloseMenuSound");
+        GameManager.Instance.PlaySound(SoundType.UI, "CloseMenuSound");
 
         StartCoroutine(_Close(true));
 	}

@@ -33,7 +33,7 @@ public class Table : Reset, IUpdateProgress
         }
         // Copy so slots used up in one round return after the next enable.
         _fullBottlePositions = FullBottlePositions.ToList();
-        Singleton<GameManager>.Instance.PlaySoundWithDelay(SoundType.Farm, "SoundTopBottleOnTableMetal", 1, 4.0f);
+        GameManager.Instance.PlaySoundWithDelay(SoundType.Farm, "SoundTopBottleOnTableMetal", 1, 4.0f);
     }
 
     public override void ResetToDefault()
@@ -59,9 +59,9 @@ public class Table : Reset, IUpdateProgress
     {
         GameManager.BlockInput();
         BottleAnimator.SetTrigger("IsFill");
-        Singleton<GameManager>.Instance.PlaySoundWithDelay(SoundType.Farm, "FlowingMilk", 0, delay: 0.35f);
-        Singleton<GameManager>.Instance.PlaySoundWithDelay(SoundType.Farm, "CloseTopBottleMetal", 2, delay: 2f);
-        Singleton<GameManager>.Instance.PlaySoundWithDelay(SoundType.Farm, "MagicShort", 1, 1.5f);
+        GameManager.Instance.PlaySoundWithDelay(SoundType.Farm, "FlowingMilk", 0, delay: 0.35f);
+        GameManager.Instance.PlaySoundWithDelay(SoundType.Farm, "CloseTopBottleMetal", 2, delay: 2f);
+        GameManager.Instance.PlaySoundWithDelay(SoundType.Farm, "MagicShort", 1, 1.5f);
         StartCoroutine(CheckAnimationDone(OnFillEnd));
     }
 
@@ -126,7 +126,7 @@ public class Table : Reset, IUpdateProgress
     {
         if (isActive)
         {
-            Singleton<GameManager>.Instance.PlaySoundWithDelay(SoundType.Farm, "SoundTopBottleOnTableMetal", 1, 1.3f);
+            GameManager.Instance.PlaySoundWithDelay(SoundType.Farm, "SoundTopBottleOnTableMetal", 1, 1.3f);
         }
 
         GameManager.UnblockInput();
@@ -183,7 +183,7 @@ public class Table : Reset, IUpdateProgress
         var endScale = new Vector3(0.7f, 0.7f, 1f);
 
         GameManager.BlockInput();
-        Singleton<GameManager>.Instance.PlayFarmSound("BasketLeft");
+        GameManager.Instance.PlayFarmSound("BasketLeft");
 
         // Uses <= so the last step runs with journey at or past duration, and the clamp ends the
         // curve at exactly 1.

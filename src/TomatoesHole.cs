@@ -130,7 +130,7 @@ public class TomatoesHole : Reset, IStageChange
         DigShovel.SetActive(true);
         // Waits out the shovel throw before the earth appears.
         yield return new WaitForSeconds(3f);
-        Singleton<GameManager>.Instance.PlayFarmSound("MagicShort", 3);
+        GameManager.Instance.PlayFarmSound("MagicShort", 3);
         DigShovel.SetActive(false);
         EarthCollider2D.enabled = false;
         var particles = Instantiate(Particles, EarthHolder.transform.position, Quaternion.identity);
@@ -186,7 +186,7 @@ public class TomatoesHole : Reset, IStageChange
             // Lifts the effect 0.6 units above the hole so it appears over the bush.
             positionFix.y += 0.6f;
             var particles = Instantiate(Particles, positionFix, Quaternion.identity);
-            Singleton<GameManager>.Instance.PlayFarmSound("MagicShort");
+            GameManager.Instance.PlayFarmSound("MagicShort");
             Destroy(particles.gameObject, 1f);
             if (isDisable)
             {

@@ -67,7 +67,7 @@ public class TomatoesSceneManager : BaseSceneManager
             case StageType.Stage1:
                 Hand.SetSkin(HandSkin);
                 Hand.SetItem(HandItem, new Vector3(0, -0.2f), true);
-                Singleton<GameManager>.Instance.PlayFarmSound("HandWithShovel", 1);
+                GameManager.Instance.PlayFarmSound("HandWithShovel", 1);
                 Hand.gameObject.SetActive(true);
                 break;
             case StageType.Stage2:
@@ -142,7 +142,7 @@ public class TomatoesSceneManager : BaseSceneManager
                     }
                     if (count == progress)
                     {
-                        Singleton<GameManager>.Instance.PlayFarmSound("JarMove", 1);
+                        GameManager.Instance.PlayFarmSound("JarMove", 1);
                         Hand.ReturnItem(ReturnHandItemType.Ignore, Jar.gameObject);
                     }
                 }
@@ -154,14 +154,14 @@ public class TomatoesSceneManager : BaseSceneManager
     private IEnumerator ActivateSunRays()
     {
         SunRays.SetActive(true);
-        Singleton<GameManager>.Instance.PlayFarmSound("MainMagic");
+        GameManager.Instance.PlayFarmSound("MainMagic");
         foreach (var tomato in Tomatoes)
         {
             tomato.Grow();
         }
         // Gives the tomatoes 5 seconds to ripen before the basket enters.
         yield return new WaitForSeconds(5f);
-        Singleton<GameManager>.Instance.PlayFarmSound("BasketJoin", 1);
+        GameManager.Instance.PlayFarmSound("BasketJoin", 1);
         Basket.gameObject.SetActive(true);
         Basket.GetComponent<Move>().StartMove(new Vector3(
             ScreenDifference*1.35f,
