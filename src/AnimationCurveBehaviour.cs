@@ -104,8 +104,7 @@ public class AnimationCurveBehaviour : MonoBehaviour
     float GetCurvePercent(float journey, float duration, AnimationCurve curve)
     {
         var percent = Mathf.Clamp01(journey / duration);
-        var curvePercentage = curve.Evaluate(percent);
 
-        return curvePercentage;
+        return curve.Evaluate(percent);
     }
 }

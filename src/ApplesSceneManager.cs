@@ -48,8 +48,8 @@ public class ApplesSceneManager : BaseSceneManager
     protected override void Awake()
     {
         // Ladybirds and apples are added before base.Awake so they are reset with the scene.
-        ResetList.AddRange(LadyBirds.OfType<IResetable>().ToList());
-        ResetList.AddRange(Apples.OfType<IResetable>().ToList());
+        ResetList.AddRange(LadyBirds.OfType<IResetable>());
+        ResetList.AddRange(Apples.OfType<IResetable>());
 
         ResetList.Add(Hose);
         ResetList.Add(Tree);

@@ -84,20 +84,20 @@ public class Basket : MonoBehaviour
     /// Two 0.3 s phases: first to MovePosition, then to the slot with rotation. Input stays blocked
     /// and progress is not updated until both finish.
     /// </summary>
-    private IEnumerator MoveToBasket(Transform objecTransform, Transform target, float duration)
+    private IEnumerator MoveToBasket(Transform objectTransform, Transform target, float duration)
     {
-        yield return AnimateMove(objecTransform, MovePosition, 0.3f);
-        yield return AnimateMoveAndRotation(objecTransform, target, 0.3f);
+        yield return AnimateMove(objectTransform, MovePosition, 0.3f);
+        yield return AnimateMoveAndRotation(objectTransform, target, 0.3f);
         
         GameManager.UnblockInput();
         SceneManager.UpdateProgress();
         _isMove = false;
     }
 
-    private IEnumerator AnimateMove(Transform objecTransform, Transform target, float duration)
+    private IEnumerator AnimateMove(Transform objectTransform, Transform target, float duration)
     {
         var time = 0f;
-        Vector3 startPos = objecTransform.position;
+        Vector3 startPos = objectTransform.position;
         Vector3 endPos = target.position;
 
         // Clamping makes the last frame evaluate the curve at exactly 1. The unclamped lerp lets
@@ -108,19 +108,19 @@ public class Basket : MonoBehaviour
             var linearT = Mathf.Clamp01(time / duration);
             var curveT = _moveCurve.Evaluate(linearT);
 
-            objecTransform.position = Vector3.LerpUnclamped(startPos, endPos, curveT);
+            objectTransform.position = Vector3.LerpUnclamped(startPos, endPos, curveT);
 
             yield return null;
         }
     }
 
-    private IEnumerator AnimateMoveAndRotation(Transform objecTransform, Transform target, float duration)
+    private IEnumerator AnimateMoveAndRotation(Transform objectTransform, Transform target, float duration)
     {
         var time = 0f;
-        Vector3 startPos = objecTransform.position;
+        Vector3 startPos = objectTransform.position;
         Vector3 endPos = target.position;
 
-        Quaternion startRot = Quaternion.Euler(objecTransform.rotation.eulerAngles);
+        Quaternion startRot = Quaternion.Euler(objectTransform.rotation.eulerAngles);
         Quaternion endRot = Quaternion.Euler(target.rotation.eulerAngles);
 
         while (time <= duration)
@@ -130,8 +130,8 @@ public class Basket : MonoBehaviour
             var curveT = _rotationCurve.Evaluate(linearT);
 
             // Rotation and position share one curve value, so both arrive together.
-            objecTransform.rotation = Quaternion.SlerpUnclamped(startRot, endRot, curveT);
-            objecTransform.position = Vector3.LerpUnclamped(startPos, endPos, curveT);
+            objectTransform.rotation = Quaternion.SlerpUnclamped(startRot, endRot, curveT);
+            objectTransform.position = Vector3.LerpUnclamped(startPos, endPos, curveT);
 
             yield return null;
         }

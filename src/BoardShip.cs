@@ -42,10 +42,7 @@ public class BoardShip : MonoBehaviour
         yield return new WaitForSeconds(1);
         foreach (SpriteRenderer item in Sprites)
         {
-            {
-                item.maskInteraction = SpriteMaskInteraction.VisibleInsideMask;
-            }
-
+            item.maskInteraction = SpriteMaskInteraction.VisibleInsideMask;
         }
     }
 

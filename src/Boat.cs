@@ -144,10 +144,10 @@ public class Boat : Reset
         StartCoroutine(EnableFish());
     }
 
-    IEnumerator Rotate(Transform objecTransform, Quaternion target, float duration)
+    IEnumerator Rotate(Transform objectTransform, Quaternion target, float duration)
     {
         float time = 0;
-        Quaternion start = Quaternion.Euler(objecTransform.rotation.eulerAngles);
+        Quaternion start = Quaternion.Euler(objectTransform.rotation.eulerAngles);
 
         while (time <= duration)
         {
@@ -156,28 +156,28 @@ public class Boat : Reset
             float linearT = Mathf.Clamp01(time / duration);
             float t = _rotationCurve.Evaluate(linearT);
             // Unclamped slerp lets the curve overshoot the target and settle back.
-            objecTransform.rotation = Quaternion.SlerpUnclamped(start, target, t);
+            objectTransform.rotation = Quaternion.SlerpUnclamped(start, target, t);
             yield return null;
         }
     }
 
-    IEnumerator AnimateMoveAndRotation(Transform objecTransform, Transform target, float duration)
+    IEnumerator AnimateMoveAndRotation(Transform objectTransform, Transform target, float duration)
     {
         float time = 0;
-        Vector3 startPos = objecTransform.position;
+        Vector3 startPos = objectTransform.position;
         Vector3 endPos = target.position;
-        Quaternion startRot = Quaternion.Euler(objecTransform.rotation.eulerAngles);
+        Quaternion startRot = Quaternion.Euler(objectTransform.rotation.eulerAngles);
         Quaternion endRot = Quaternion.Euler(target.rotation.eulerAngles);
-        Vector3 startScale = objecTransform.localScale;
+        Vector3 startScale = objectTransform.localScale;
         Vector3 endScale = target.localScale;
         while (time <= duration)
         {
             time += Time.deltaTime;
             float linearT = Mathf.Clamp01(time / duration);
             float t = _rotationCurve.Evaluate(linearT);
-            objecTransform.rotation = Quaternion.SlerpUnclamped(startRot, endRot, t);
-            objecTransform.position = Vector3.LerpUnclamped(startPos, endPos, t);
-            objecTransform.localScale = Vector3.LerpUnclamped(startScale, endScale, t);
+            objectTransform.rotation = Quaternion.SlerpUnclamped(startRot, endRot, t);
+            objectTransform.position = Vector3.LerpUnclamped(startPos, endPos, t);
+            objectTransform.localScale = Vector3.LerpUnclamped(startScale, endScale, t);
             yield return null;
         }
         GameManager.Instance.PlayFarmSound("FishSplashes", 3);

@@ -229,11 +229,9 @@ public class CarrotsSceneManager : BaseSceneManager
         // so one wave never uses a hole twice.
         _currentHoles = Holes.ToList();
 
-        var holes = _currentHoles;
-
         // A new wave starts only after every mole of the previous wave is gone, so each hit
         // refreshes nothing until the last one.
-        if (holes.Any(hole => hole.Mole.activeSelf))
+        if (_currentHoles.Any(hole => hole.Mole.activeSelf))
             return;
 
         if (_currentHoles == null || _currentHoles.Count <= 0) return;

@@ -21,6 +21,6 @@ public class CurvesHolder : Singleton<CurvesHolder>
     public static AnimationCurve GetCurve(CurveType type)
     {
         var curveItem = Instance.Curves.FirstOrDefault(x => x.Type == type);
-        return curveItem != null ? Instance.Curves.FirstOrDefault(x => x.Type == type).Curve : null;
+        return curveItem != null ? curveItem.Curve : null;
     }
 }

@@ -104,8 +104,7 @@ public class DragBehaviour : MonoBehaviour, IDragHandler, IBeginDragHandler, IEn
 
         if (BlockX)
         {
-            Vector3 position = Transform.position;
-            dragPosition.x = position.x;
+            dragPosition.x = Transform.position.x;
         }
         if (BlockY)
         {

@@ -11,22 +11,19 @@ public class Enemy : MonoBehaviour
         if(DeathParticles)
         {
             // Figure out position
-            Vector3 SpawnPosition = transform.position;
+            Vector3 spawnPosition = transform.position;
             // Keep the prefab's own depth so the particles draw at their authored z, not the
             // enemy's.
-            SpawnPosition.z = DeathParticles.transform.position.z;
+            spawnPosition.z = DeathParticles.transform.position.z;
 
             // Spawn death particle
-            {
-                Transform DeathParticles = Instantiate(this.DeathParticles, SpawnPosition, Quaternion.identity);
-                Destroy(DeathParticles.gameObject, 1f);
+            Transform particles = Instantiate(DeathParticles, spawnPosition, Quaternion.identity);
+            Destroy(particles.gameObject, 1f);
 
-                // If IsDestroyOnClick then 
-                if(IsDestroyOnClick)
-                    Destroy(gameObject);
-                else
-                    gameObject.SetActive(false);
-            }
+            if(IsDestroyOnClick)
+                Destroy(gameObject);
+            else
+                gameObject.SetActive(false);
         }
     }
 }

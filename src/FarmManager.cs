@@ -52,8 +52,7 @@ public class FarmManager : MonoBehaviour
         GameManager.Instance.PlayFarmSound("MagicShort");
         for (int i = 0; i < transforms.Length; i++)
         {
-            var trnasform = transforms[i];
-            var targetPosition = trnasform.position;
+            var targetPosition = transforms[i].position;
             // Pulls each particle to z = -8 so it sits in front of the farm sprites.
             targetPosition.z = -8;
             Transform instance = Instantiate(ParticlePrefab, targetPosition, ParticlePrefab.rotation);

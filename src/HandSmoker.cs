@@ -16,7 +16,7 @@ public class HandSmoker : MonoBehaviour
     {
         // Holds a reference, not a copy; removing driven-off bees below also removes them from the
         // public Bees list.
-        _bees = this.Bees;
+        _bees = Bees;
     }
 
     public void Activate()
@@ -56,7 +56,7 @@ public class HandSmoker : MonoBehaviour
             bee.Transform.localScale = new Vector3(bee.Transform.localScale.x * -1, bee.Transform.localScale.y, bee.Transform.localScale.z);
             bee.GetComponent<Fly>().Stop();
             bee.GetComponent<Move>().StartMove(bee.Position);
-            this.SceneManager.UpdateProgress();
+            SceneManager.UpdateProgress();
             _bees.Remove(bee);
             Smoke.gameObject.SetActive(true);
             Smoke.StartDisolve();

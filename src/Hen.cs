@@ -80,7 +80,7 @@ public class Hen : Reset
 
         // The arrow shows once, on the first open after IsFirstTime is set. Any other call hides
         // it.
-        if (IsFirstTime && isOpen != false)
+        if (IsFirstTime && isOpen)
         {
             Arrow.gameObject.SetActive(true);
             IsFirstTime = false;

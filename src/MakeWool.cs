@@ -33,9 +33,9 @@ public class MakeWool : Reset, IDragHandler
     private bool _isRotate;
     private Transform _transform;
     private float _rotationTime;
-    private int __currentRotateCount;
+    private int _currentRotateCount;
     private Camera _camera;
-    private List<Transform> __currentWoolPoints;
+    private List<Transform> _currentWoolPoints;
 
     /// <summary>
     /// Only spawned balls are destroyed. The ground wool and point lists are rebuilt from the
@@ -49,8 +49,8 @@ public class MakeWool : Reset, IDragHandler
         }
 
         _currentGroundWools = GroundWools.ToList();
-        __currentWoolPoints = WoolPoints.ToList();
-        __currentRotateCount = 0;
+        _currentWoolPoints = WoolPoints.ToList();
+        _currentRotateCount = 0;
         _rotationTime = 0;
         _lastDragPosition = Vector3.zero;
         _currentDragPosition = Vector3.zero;
@@ -98,10 +98,10 @@ public class MakeWool : Reset, IDragHandler
         _rotationTime += Time.deltaTime;
         if (_rotationTime >= MaxRotateTime)
         {
-            __currentRotateCount++;
+            _currentRotateCount++;
             _isRotate = false;
 
-            if (__currentRotateCount >= RotateCountToCreateWool)
+            if (_currentRotateCount >= RotateCountToCreateWool)
             {
                 StartCoroutine(CreateWool());
             }
@@ -125,11 +125,11 @@ public class MakeWool : Reset, IDragHandler
     IEnumerator CreateWool()
     {
         GameManager.BlockInput();
-        __currentRotateCount = 0;
+        _currentRotateCount = 0;
 
         // Ground wool starts dissolving only once fewer than three wool points remain, that is,
         // from the third ball onward when the list starts full.
-        if (_currentGroundWools.Count > 0 && __currentWoolPoints.Count < 3)
+        if (_currentGroundWools.Count > 0 && _currentWoolPoints.Count < 3)
         {
             var item = _currentGroundWools.First();
             item.Invert = false;
@@ -137,12 +137,12 @@ public class MakeWool : Reset, IDragHandler
             _currentGroundWools.Remove(item);
         }
 
-        var wallPoint = Transform.position;
-        wallPoint.y -= 0.15f;
-        var particle = Instantiate(Particles, wallPoint, Quaternion.identity);
+        var spawnPosition = Transform.position;
+        spawnPosition.y -= 0.15f;
+        var particle = Instantiate(Particles, spawnPosition, Quaternion.identity);
         Destroy(particle, 1);
 
-        var ball = Instantiate(WoolPrefab, wallPoint, Quaternion.identity, TrashHolder);
+        var ball = Instantiate(WoolPrefab, spawnPosition, Quaternion.identity, TrashHolder);
         _destroyObjects.Add(ball);
 
         GameManager.Instance.PlayFarmSound("MagicShort", 4);
@@ -150,11 +150,11 @@ public class MakeWool : Reset, IDragHandler
         ball.gameObject.SetActive(true);
         // Once every wool point is used, extra balls stay where they spawned and are only scaled
         // up.
-        if (__currentWoolPoints.Count > 0)
+        if (_currentWoolPoints.Count > 0)
         {
-            var point = __currentWoolPoints.First();
+            var point = _currentWoolPoints.First();
             ball.GetComponent<Move>().StartMove(point.position);
-            __currentWoolPoints.Remove(point);
+            _currentWoolPoints.Remove(point);
         }
 
         ball.GetComponent<Scale>().ScaleUp();

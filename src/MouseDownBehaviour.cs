@@ -48,7 +48,7 @@ public class MouseDownBehaviour : MonoBehaviour, IPointerClickHandler
     {
 	    if (!IsIgnoreInputBlock)
 	    {
-		    if (GeneralSettings.IsBlockInput == true)
+		    if (GeneralSettings.IsBlockInput)
 		    {
 			    return;
 			}

@@ -3,22 +3,22 @@ using UnityEngine;
 
 public class MoveUtils
 {
-	public IEnumerator MoveToPosition(Transform obejctTransform, Vector3 destination, float precision = 100, float speed = 1, System.Action onDoneAction = null, bool isBlockInput = true)
+	public IEnumerator MoveToPosition(Transform objectTransform, Vector3 destination, float precision = 100, float speed = 1, System.Action onDoneAction = null, bool isBlockInput = true)
 	{
 		if (isBlockInput)
 		{
 			GameManager.BlockInput();
 		}
 
-		var origin = obejctTransform.position;
+		var origin = objectTransform.position;
 		var result = Vector3.MoveTowards(origin, destination, Time.deltaTime * speed);
 		
-		obejctTransform.position = result;
+		objectTransform.position = result;
 
 		if (Vector3.Distance(origin, destination) < 1/precision)
 		{
 			onDoneAction?.Invoke();
-			obejctTransform.position = destination;
+			objectTransform.position = destination;
 
 			if (isBlockInput)
 			{
@@ -30,6 +30,6 @@ public class MoveUtils
 
 		yield return new WaitForSeconds(Time.deltaTime);
 		
-		yield return MoveToPosition(obejctTransform, destination, precision, speed, onDoneAction, isBlockInput);
+		yield return MoveToPosition(objectTransform, destination, precision, speed, onDoneAction, isBlockInput);
 	}
 }

@@ -64,7 +64,7 @@ public class SceneHolder : MonoBehaviour
     {
         if (IsRandomScene)
         {
-            LoadSceneIndex = UnityEngine.Random.Range(0, Scenes.Count);
+            LoadSceneIndex = Random.Range(0, Scenes.Count);
         }
 
         SetSceneByIndex();
@@ -103,8 +103,7 @@ public class SceneHolder : MonoBehaviour
 
     public void SetRandomScene()
     {
-        int newIndex = Random.Range(0, Scenes.Count);
-        _currentIndex = newIndex;
+        _currentIndex = Random.Range(0, Scenes.Count);
         CurrentScene = Scenes[_currentIndex];
     }
     
@@ -138,8 +137,7 @@ public class SceneHolder : MonoBehaviour
         GameManager.UnblockInput();
 
         SceneHolderItem newScene = Scenes.FirstOrDefault(x => x.Type == type);
-        int index = Scenes.IndexOf(newScene);
-        _currentIndex = index;
+        _currentIndex = Scenes.IndexOf(newScene);
         _previousScene = CurrentScene;
         CurrentScene = newScene;
         OpenScene(_currentIndex);
@@ -154,7 +152,7 @@ public class SceneHolder : MonoBehaviour
 
     IEnumerator _LeveDone()
     {
-        UnityEngine.MonoBehaviour.print("Reklama");
+        print("Reklama");
         
 
         GameManager.BlockInputForTime(8);
@@ -302,7 +300,7 @@ public class SceneHolder : MonoBehaviour
 
     IEnumerator _OnPlayClick()
     {
-        IsMenuScene = true;;
+        IsMenuScene = true;
         GameManager.Instance.PlaySound(SoundType.UI, "EnterButton");
         yield return new WaitForSeconds(0.8f);
         LeftButtons.StartAnimate();

@@ -118,15 +118,15 @@ public abstract class BaseSceneManager : MonoBehaviour
     protected virtual IEnumerator OnLevelEnd()
     {
         Basket.gameObject.SetActive(true);
-        var moveBusket = Basket.GetComponent<Move>();
+        var moveBasket = Basket.GetComponent<Move>();
         var dragBehaviour = Basket.GetComponent<DragBehaviour>();
         if (dragBehaviour)
         {
             dragBehaviour.enabled = false;
         }
-        if (moveBusket)
+        if (moveBasket)
         {
-            moveBusket.StartMove();
+            moveBasket.StartMove();
             GameManager.Instance.PlayFarmSound("BasketLeft", 3);
         }
 
@@ -155,7 +155,7 @@ public abstract class BaseSceneManager : MonoBehaviour
             animator.speed = 1;
         }
 
-        UnityEngine.Debug.Log("LevelDone");
+        Debug.Log("LevelDone");
 
         yield return new WaitForSeconds(3);
 

@@ -30,7 +30,7 @@ public class ShopItem : MonoBehaviour
 	{
 		if (IsPermanent)
 		{
-			if (IsBought == true)
+			if (IsBought)
 			{
 				BuyPermanentItem();
 			}

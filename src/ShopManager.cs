@@ -97,12 +97,12 @@ public class ShopManager : MonoBehaviour
             {
                 YManager.RewardShow(
                     gameObject, "OnRewarded", 
-                    ((int)item.s_identifier).ToString(), 
+                    identifier.ToString(), 
                     item.ItemCost.ToString());
             }
             else
             {
-                YPurchaseBridge.BuyConsumable((int)item.s_identifier);
+                YPurchaseBridge.BuyConsumable(identifier);
             }
 
             return;
@@ -430,7 +430,7 @@ public class ShopManager : MonoBehaviour
 
 	private void OnEndDrag()
 	{
-		_currentContentIndex = Convert.ToInt32(Container.localPosition.x / 2.5f) * -1;
+		_currentContentIndex = Convert.ToInt32(Container.localPosition.x / _contentOffset) * -1;
 		MoveByIndex(_currentContentIndex);
 	}
 

@@ -70,14 +70,14 @@ public class ShopScroll : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDr
 	IEnumerator Return(Vector3 targetPosition, bool isReturnToStart)
 	{
 		Debug.Log(targetPosition);
-		targetPosition.z = this.Transform.position.z;
+		targetPosition.z = Transform.position.z;
 		
-		var result = Vector3.SmoothDamp(this.Transform.position, targetPosition, ref velocity, smoothTime);
+		var result = Vector3.SmoothDamp(Transform.position, targetPosition, ref velocity, smoothTime);
 		SetX(Transform, result);
 
 		yield return new WaitForSeconds(Time.deltaTime);
 		
-		if (this.Transform.position.x - targetPosition.x <= 0.01f)
+		if (Transform.position.x - targetPosition.x <= 0.01f)
 		{
 			if (isReturnToStart)
 			{

@@ -265,7 +265,6 @@ public class Shovel : MonoBehaviour
     private float GetCurvePercent(float journey, float duration, AnimationCurve curve)
     {
         float percent = Mathf.Clamp01(journey / duration);
-        float curvePercent = curve.Evaluate(percent);
-        return curvePercent;
+        return curve.Evaluate(percent);
     }
 }

@@ -168,7 +168,6 @@ public class SoundManager : MonoBehaviour
 
 	AudioClip LoadSound(string path, string folder, string soundName)
 	{
-		AudioClip clip = Resources.Load<AudioClip>(string.Format("{0}/{1}/{2}",path, folder, soundName));
-		return clip;
+		return Resources.Load<AudioClip>(string.Format("{0}/{1}/{2}",path, folder, soundName));
 	}
 }

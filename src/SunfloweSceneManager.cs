@@ -57,9 +57,9 @@ public class SunfloweSceneManager : BaseSceneManager
                 }
                 break;
             case StageType.Stage3:
-                // Casts to float keep the ratio fractional; integer division would give 0 until
-                // the stage is done, e.g. 2 of 5 gives 0.4.
-                ProgressBar.SetProgress((float)CurrentStage.CurrentProgress / (float)CurrentStage.ProgressToDone);
+                // The cast to float keeps the ratio fractional; integer division would give 0
+                // until the stage is done, e.g. 2 of 5 gives 0.4.
+                ProgressBar.SetProgress((float)CurrentStage.CurrentProgress / CurrentStage.ProgressToDone);
                 if (CurrentStage.IsDone)
                 {
                     ProgressBar.Hide();

@@ -96,12 +96,12 @@ public class Table : Reset, IUpdateProgress
         var spawnPosition = FullBottlePrefab.transform.position;
         // Shifts the spawn down by 0.007 from the prefab position.
         spawnPosition.y = spawnPosition.y - 0.007f;
-        var fullBouttle = Instantiate(FullBottlePrefab, spawnPosition, Quaternion.identity);
-        _fullBottles.Add(fullBouttle);
-        fullBouttle.SetActive(true);
+        var fullBottle = Instantiate(FullBottlePrefab, spawnPosition, Quaternion.identity);
+        _fullBottles.Add(fullBottle);
+        fullBottle.SetActive(true);
         EmptyBottle.gameObject.SetActive(false);
 
-        StartCoroutine(MoveCan(fullBouttle.transform));
+        StartCoroutine(MoveCan(fullBottle.transform));
     }
 
     private IEnumerator MoveCan(Transform can)
@@ -208,9 +208,8 @@ public class Table : Reset, IUpdateProgress
     private float GetCurvePercent(float journey, float duration, AnimationCurve curve)
     {
         float percent = Mathf.Clamp01(journey / duration);
-        float curvePercent = curve.Evaluate(percent);
 
-        return curvePercent;
+        return curve.Evaluate(percent);
     }
 
     #endregion

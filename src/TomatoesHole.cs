@@ -37,7 +37,7 @@ public class TomatoesHole : Reset, IStageChange
         var stageChangeList = SceneManager.StageChangeList;
         if (!stageChangeList.Contains(this))
         {
-            SceneManager.StageChangeList.Add(this);
+            stageChangeList.Add(this);
         }
 
         base.Awake();

@@ -35,8 +35,8 @@ public class TomatoesSceneManager : BaseSceneManager
     protected override void Awake()
     {
         // Holes, tomatoes and the jar are reset together with the scene.
-        ResetList.AddRange(Holes.OfType<IResetable>().ToList());
-        ResetList.AddRange(Tomatoes.OfType<IResetable>().ToList());
+        ResetList.AddRange(Holes.OfType<IResetable>());
+        ResetList.AddRange(Tomatoes.OfType<IResetable>());
         ResetList.Add(Jar);
         base.Awake();
     }

@@ -106,23 +106,23 @@ public class Tractor : Reset
         base.ResetToDefault();
     }
 
-    IEnumerator MoveToPosition(Transform obejctTransform, Vector3 destination)
+    IEnumerator MoveToPosition(Transform objectTransform, Vector3 destination)
     {
         // Input stays blocked for the whole move and is released only when the target is reached.
         GameManager.BlockInput();
-        Vector3 currentPos = obejctTransform.position;
+        Vector3 currentPos = objectTransform.position;
         // Moves at one unit per second, one step per frame.
         Vector3 newPos = Vector3.MoveTowards(currentPos, destination, Time.deltaTime);
-        obejctTransform.position = newPos;
+        objectTransform.position = newPos;
         if (Vector3.Distance(currentPos, destination) < 0.01f)
         {
-            obejctTransform.position = destination;
+            objectTransform.position = destination;
             GameManager.UnblockInput();
             OnMoveDone();
             yield break;
         }
         yield return new WaitForSeconds(Time.deltaTime);
         // Each step nests another coroutine until the distance falls below 0.01.
-        yield return MoveToPosition(obejctTransform, destination);
+        yield return MoveToPosition(objectTransform, destination);
     }
 }

@@ -23,7 +23,7 @@ public class WoolSceneManager : BaseSceneManager
         ResetList.Add(Clipper);
         // Only sheep that implement IResetable are added. Awake on the base runs last, after the
         // list is complete.
-        ResetList.AddRange(Sheep.OfType<IResetable>().ToList());
+        ResetList.AddRange(Sheep.OfType<IResetable>());
         base.Awake();
     }
 
