@@ -20,14 +20,14 @@ public class Disolve : MonoBehaviour
     public void StartDisolve()
     {
         // Non-inverted fades alpha from 1 down to 0; inverted fades from 0 up to 1.
-        _currentValue = Invert ? 0f : 1f;
+        _currentValue = Invert ? MinValue : MaxValue;
         
         StartCoroutine(_Disolve());
     }
 
     public void ResetToDefault()
     {
-        _currentValue = IsInvertReset ? 1f : 0f;
+        _currentValue = IsInvertReset ? MaxValue : MinValue;
         
         SetAlfaColor(_currentValue);
     }
